@@ -11,7 +11,7 @@ public class TutorialStep
 	/// <summary>
 	/// Cells list positions use the same 0 to 80 indexing as Level.cells.
 	/// </summary>
-	public TutorialDismissType dismissType;
+	public TutorialStepDismissType dismissType;
 
 	public List<int> activeCells = new List<int>();
 

@@ -1,0 +1,9 @@
+using System;
+
+public class AbTestManager
+{
+	public void RequestEngagement()
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+public class AdManager
+{
+	public void RequestSceneTransitionInterstitial()
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,8 @@
+public class AssetBundleManagerBase
+{
+	public class AssetBundleInfo
+	{
+		public string Filename { get; set; }
+		public string URL { get; set; }
+	}
+}

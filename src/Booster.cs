@@ -1,0 +1,9 @@
+public enum Booster
+{
+	None,
+	PowerBee,
+	PainterBee,
+	RotatorBee,
+	QueenBee,
+	BomberBee
+}

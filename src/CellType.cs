@@ -1,0 +1,6 @@
+public enum CellType
+{
+	Normal,
+	Disabled,
+	Conveyor
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ChallengeChestAvatar : MonoBehaviour
+{
+	public void UpdatePortrait(string facebookId)
+	{
+		throw new System.NotImplementedException();
+	}
+}

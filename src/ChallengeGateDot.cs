@@ -1,0 +1,10 @@
+using System;
+using System.Collections;
+
+public class ChallengeGateDot : ChallengeLevelDot
+{
+	public IEnumerator ShowView(Action onUpdated)
+	{
+		throw new System.NotImplementedException();
+	}
+}

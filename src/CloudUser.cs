@@ -1,0 +1,4 @@
+public class CloudUser
+{
+	public string FacebookId { get; set; }
+}

@@ -1,0 +1,4 @@
+public enum CollectedObjectiveAnimationType
+{
+	Honey
+}

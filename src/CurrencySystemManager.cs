@@ -1,0 +1,6 @@
+using System;
+
+public class CurrencySystemManager
+{
+	public bool UseCurrencySystem { get { throw new NotImplementedException(); } }
+}

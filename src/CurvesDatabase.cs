@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class CurvesDatabase : ScriptableObject
+{
+	public AnimationCurve viewSlideOut;
+	public AnimationCurve wobblyButtonPress;
+	public AnimationCurve conveyerBeltMove;
+}

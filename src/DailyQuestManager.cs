@@ -1,0 +1,14 @@
+using System;
+
+public class DailyQuestManager
+{
+	public int GetNewNumberOfUnavailableQuests()
+	{
+		throw new NotImplementedException();
+	}
+
+	public void QuestLevelWasCompleted()
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,9 @@
+public enum Direction
+{
+	Up,
+	UpRight,
+	DownRight,
+	Down,
+	DownLeft,
+	UpLeft
+}

@@ -1,0 +1,5 @@
+public class FacebookRequestData
+{
+	public string RequestType { get; set; }
+	public string RequestSenderFacebookId { get; set; }
+}

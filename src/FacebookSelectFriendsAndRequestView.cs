@@ -1,0 +1,7 @@
+public class FacebookSelectFriendsAndRequestView : UIView
+{
+	public enum RequestType
+	{
+		ChallengeHelp
+	}
+}

@@ -1,0 +1,4 @@
+public class FillSpot : Piece
+{
+	public int TurnsLeft { get; private set; }
+}

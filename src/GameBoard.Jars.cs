@@ -1,0 +1,10 @@
+using System;
+using System.Collections;
+
+public partial class GameBoard
+{
+	IEnumerator CollectFlowers()
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,6 @@
+public class GameEvent
+{
+	public GameEventType type;
+	public object context;
+	public int value;
+}

@@ -1,0 +1,21 @@
+public enum GameEventType
+{
+	LevelFailed,
+	GotPoints,
+	NoChainsAvailable,
+	TurnResolved,
+	LevelComplete,
+	RemovedSpider,
+	ClearedPiece,
+	ClearedBombsInOneMove,
+	ClearedBusyBeesInOneMove,
+	ClearedFrozenBabeesInOneMove,
+	ClearedJarsInOneMove,
+	ClearedTilesInOneMove,
+	ClearedTheBoard,
+	RemovedGolem,
+	RemovedSlug,
+	RemovedHoney,
+	ConvertedMoveOrSecondToAfterMath,
+	PowerBeeCascaded
+}

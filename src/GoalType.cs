@@ -1,0 +1,6 @@
+public enum GoalType
+{
+	Points,
+	CollectJars,
+	RemoveHoney
+}

@@ -1,0 +1,6 @@
+public enum HitCause
+{
+	DragChain,
+	SplashDamage,
+	Cascade
+}

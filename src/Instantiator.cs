@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Instantiator : MonoBehaviour
+{
+	public T GetInstance<T>() where T : Component
+	{
+		throw new System.NotImplementedException();
+	}
+}

@@ -1,0 +1,5 @@
+public enum JsonOption
+{
+	None,
+	Container
+}

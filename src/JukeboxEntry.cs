@@ -1,0 +1,23 @@
+using System;
+
+[Serializable]
+public class JukeboxEntry
+{
+	public string songId;
+	public string songBand;
+	public string songName;
+	public int minLevelNumber;
+	public int maxLevelNumber;
+	public int requiredStars;
+	public bool downloadIndividually;
+
+	public int SortByLevelDescending(JukeboxEntry x, JukeboxEntry y)
+	{
+		throw new NotImplementedException();
+	}
+
+	public int SortByLevelAscending(JukeboxEntry x, JukeboxEntry y)
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,7 @@
+public static class L
+{
+	public static string Get(string key)
+	{
+		throw new System.NotImplementedException();
+	}
+}

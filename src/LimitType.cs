@@ -1,0 +1,5 @@
+public enum LimitType
+{
+	Moves,
+	Seconds
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MapAvatar : MonoBehaviour
+{
+	public FacebookPortrait portrait;
+	public GameObject vipCrown;
+
+	public void UpdateMe()
+	{
+		throw new System.NotImplementedException();
+	}
+}

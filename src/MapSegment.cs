@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class MapSegment : MonoBehaviour
+{
+	public string path;
+}

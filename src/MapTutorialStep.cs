@@ -1,0 +1,5 @@
+[System.Serializable]
+public class MapTutorialStep
+{
+	public string message;
+}

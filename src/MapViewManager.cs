@@ -1,0 +1,9 @@
+using System;
+
+public class MapViewManager
+{
+	public void UpdateData()
+	{
+		throw new NotImplementedException();
+	}
+}

@@ -1,0 +1,9 @@
+public class OneSignalManager
+{
+	private readonly string appId;
+
+	public OneSignalManager(string appId)
+	{
+		this.appId = appId;
+	}
+}

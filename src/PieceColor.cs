@@ -1,0 +1,10 @@
+public enum PieceColor
+{
+	Unknown,
+	Red,
+	Green,
+	Blue,
+	Yellow,
+	Purple,
+	Orange
+}

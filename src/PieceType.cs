@@ -1,0 +1,21 @@
+public enum PieceType
+{
+	Empty,
+	Normal,
+	Web,
+	Rock,
+	Jar,
+	Factory,
+	GroundCrack,
+	Spider,
+	Slug,
+	Golem,
+	PowerBee,
+	TimeBomb,
+	BombExtraMove,
+	Present,
+	FrozenBabee,
+	WarBee,
+	QueenBee,
+	Flower
+}

@@ -1,0 +1,4 @@
+public class PublicUserSettings
+{
+	public int HighestCompletedChallengeLevel { get; set; }
+}

@@ -1,0 +1,16 @@
+public enum RewardType
+{
+	Pack,
+	NotificationItemsGiven,
+	ChallengeChestOpened,
+	LikeUsBooster,
+	BoosterUnlock,
+	Song,
+	PresentOpened,
+	GateUnlock,
+	VipProgramUnlocked,
+	DailyQuestsUnlocked,
+	TournamentUnlocked,
+	TournamentEnded,
+	FirstTimeFacebookLogin
+}

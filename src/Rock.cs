@@ -1,0 +1,11 @@
+using System;
+
+public class Rock : Piece
+{
+	public int HitsLeft { get; set; }
+
+	public void UpdateSprite()
+	{
+		throw new NotImplementedException();
+	}
+}

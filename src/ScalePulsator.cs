@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class ScalePulsator : MonoBehaviour
+{
+	public float speed;
+	public Vector3 scaleInfluence;
+}

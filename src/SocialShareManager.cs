@@ -1,0 +1,9 @@
+using System;
+
+public class SocialShareManager
+{
+	public void ShareTournamentCompleted(int position, TournamentRank rank, bool showShareDialog, Action<bool> callback)
+	{
+		throw new NotImplementedException();
+	}
+}

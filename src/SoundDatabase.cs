@@ -1,0 +1,24 @@
+using System;
+using UnityEngine;
+
+public class SoundDatabase : ScriptableObject
+{
+	public SoundDefinition menuMusic;
+	public SoundDefinition resultScreenAfterStars;
+	public SoundDefinition buttonTap;
+	public SoundDefinition endChain;
+	public SoundDefinition powerBeeCreate;
+	public SoundDefinition punchlineBeedazzling;
+	public SoundDefinition punchlineBeelicious;
+	public SoundDefinition punchlineBeetastic;
+	public SoundDefinition punchlineHiveFive;
+	public SoundDefinition larvaPop;
+	public SoundDefinition removeSnot;
+	public SoundDefinition spawnBonusBuzz;
+	public SoundDefinition gameComplete;
+
+	public MultiTrack GetRandomVictoryMultiTrack()
+	{
+		throw new NotImplementedException();
+	}
+}

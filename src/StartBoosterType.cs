@@ -1,0 +1,6 @@
+public enum StartBoosterType
+{
+	None = 0,
+	PowerBee,
+	PainterBee
+}

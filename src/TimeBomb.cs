@@ -1,0 +1,4 @@
+public class TimeBomb : Piece
+{
+	public int TurnsLeft { get; set; }
+}

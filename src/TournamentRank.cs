@@ -1,0 +1,7 @@
+public enum TournamentRank
+{
+	None,
+	Bronze,
+	Silver,
+	Gold
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UICamera : MonoBehaviour
+{
+	public class MouseOrTouch
+	{
+		public Vector2 pos;
+	}
+
+	public static MouseOrTouch currentTouch = new MouseOrTouch();
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class UIElement : MonoBehaviour
+{
+	[SerializeField]
+	private Vector2 size;
+
+	public Vector2 Size
+	{
+		get { return size; }
+		set { size = value; }
+	}
+
+	public void SetSizeAndDoLayout(Vector2 size)
+	{
+		throw new System.NotImplementedException();
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class UIEvent
+{
+	public GameObject sender;
+}

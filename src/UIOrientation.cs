@@ -1,0 +1,5 @@
+public enum UIOrientation
+{
+	Portrait,
+	Landscape
+}
