@@ -1,6 +1,7 @@
 // Stand-in for PathologicalGames SpawnPool: instances are parented under the pool and reused after Despawn.
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class SpawnPool : MonoBehaviour, IEnumerable<Transform>
@@ -39,7 +40,7 @@ public class SpawnPool : MonoBehaviour, IEnumerable<Transform>
 
 	public IEnumerator<Transform> GetEnumerator()
 	{
-		return spawned.GetEnumerator();
+		return spawned.ToList().GetEnumerator();
 	}
 
 	IEnumerator IEnumerable.GetEnumerator()

@@ -189,7 +189,7 @@ namespace UnityEngine
 			object o = Activator.CreateInstance(type, true);
 			if (e.ValueKind == JsonValueKind.Array)
 			{
-				FieldInfo[] fs = type.GetFields();
+				FieldInfo[] fs = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
 				int i = 0;
 				foreach (JsonElement x in e.EnumerateArray())
 				{

@@ -70,6 +70,6 @@ namespace UnityEngine
 
 		internal Transform[] Children() { return children.ToArray(); }
 
-		public IEnumerator GetEnumerator() { return children.GetEnumerator(); }
+		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 	}
 }
