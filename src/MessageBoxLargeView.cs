@@ -1,3 +1,3 @@
-public class MessageBoxLargeView : UIView
+public class MessageBoxLargeView : MessageBoxView
 {
 }

@@ -2,8 +2,11 @@ using UnityEngine;
 
 public class ProgressBar : MonoBehaviour
 {
+	[SerializeField]
+	private float progress;
+
 	public float Progress
 	{
-		set { throw new System.NotImplementedException(); }
+		set { progress = Mathf.Clamp(value, 0f, 1f); }
 	}
 }

@@ -1,12 +1,15 @@
+using UnityEngine;
+
 public static class TactilePlayerPrefs
 {
 	public static bool GetBool(string key, bool defaultValue)
 	{
-		throw new System.NotImplementedException();
+		return PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0;
 	}
 
 	public static void SetBool(string key, bool value)
 	{
-		throw new System.NotImplementedException();
+		PlayerPrefs.SetInt(key, value ? 1 : 0);
+		PlayerPrefs.Save();
 	}
 }

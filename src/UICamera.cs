@@ -8,4 +8,9 @@ public class UICamera : MonoBehaviour
 	}
 
 	public static MouseOrTouch currentTouch = new MouseOrTouch();
+
+	private void Update()
+	{
+		UIViewManager.Instance.CheckScreenSize();
+	}
 }

@@ -13,6 +13,11 @@ public class UIElement : MonoBehaviour
 
 	public void SetSizeAndDoLayout(Vector2 size)
 	{
-		throw new System.NotImplementedException();
+		Size = size;
+		UIFlowLayout layout = GetComponent<UIFlowLayout>();
+		if (layout != null)
+		{
+			layout.Layout();
+		}
 	}
 }

@@ -4,21 +4,26 @@ public static class UIExtensions
 {
 	public static UIElement GetElement(this Component c)
 	{
-		throw new System.NotImplementedException();
+		return c.GetComponent<UIElement>();
 	}
 
 	public static Vector2 GetElementSize(this Component c)
 	{
-		throw new System.NotImplementedException();
+		UIElement element = c.GetElement();
+		return element != null ? element.Size : Vector2.zero;
 	}
 
 	public static Vector2 GetElementSize(this GameObject go)
 	{
-		throw new System.NotImplementedException();
+		return go.transform.GetElementSize();
 	}
 
 	public static void SetLayerRecursively(this GameObject go, int layer)
 	{
-		throw new System.NotImplementedException();
+		go.layer = layer;
+		foreach (Transform child in go.transform)
+		{
+			child.gameObject.SetLayerRecursively(layer);
+		}
 	}
 }

@@ -3,7 +3,7 @@ using UnityEngine;
 public class UILabel : MonoBehaviour
 {
 	[SerializeField]
-	private string labelText;
+	private string labelText = "";
 	[SerializeField]
 	private Color color = Color.white;
 

@@ -4,23 +4,44 @@ public class UIScrollablePanel : MonoBehaviour
 {
 	public Rect autoContentSizeLimits;
 
+	[SerializeField]
+	private Transform scrollRoot;
+	private Vector2 totalContentSize;
+
 	public Transform ScrollRoot
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return scrollRoot; }
+	}
+
+	private void Awake()
+	{
+		if (scrollRoot == null)
+		{
+			scrollRoot = new GameObject("ScrollRoot").transform;
+			scrollRoot.parent = transform;
+			scrollRoot.localPosition = Vector3.zero;
+			scrollRoot.gameObject.layer = gameObject.layer;
+		}
 	}
 
 	public void SetScroll(Vector3 scroll, bool immediate)
 	{
-		throw new System.NotImplementedException();
+		scrollRoot.localPosition = scroll;
 	}
 
 	public void SetTotalContentSize(float width, float height)
 	{
-		throw new System.NotImplementedException();
+		totalContentSize = new Vector2(width, height);
 	}
 
 	public void MoveChildrenToScrollRoot()
 	{
-		throw new System.NotImplementedException();
+		foreach (Transform child in transform)
+		{
+			if (child != scrollRoot)
+			{
+				child.parent = scrollRoot;
+			}
+		}
 	}
 }

@@ -28,16 +28,35 @@ public class UIView : MonoBehaviour
 
 	public void Close(object result)
 	{
-		throw new System.NotImplementedException();
+		UIViewManager.Instance.Close(this, result);
 	}
 
 	public T ObtainOverlay<T>() where T : UIView
 	{
-		throw new System.NotImplementedException();
+		return UIViewManager.Instance.ObtainOverlay<T>();
 	}
 
 	public void ReleaseOverlay<T>() where T : UIView
 	{
-		throw new System.NotImplementedException();
+		UIViewManager.Instance.ReleaseOverlay<T>();
+	}
+
+	internal void Appear(object[] parameters)
+	{
+		ViewLoad(parameters);
+		ViewWillAppear();
+		ViewDidAppear();
+	}
+
+	internal void Disappear()
+	{
+		ViewWillDisappear();
+		Destroy(gameObject);
+		ViewDidDisappear();
+	}
+
+	internal void ScreenResized()
+	{
+		ScreenSizeChanged();
 	}
 }
