@@ -1,9 +1,7 @@
-using System;
-
 public class AbTestManager
 {
 	public void RequestEngagement()
 	{
-		throw new NotImplementedException();
+		Director.DiscoDucksAdManager.RequestIsInTargetSegment();
 	}
 }

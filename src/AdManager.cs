@@ -1,9 +1,9 @@
-using System;
-
 public class AdManager
 {
+	private const string SCENE_TRANSITION_PLACEMENT = "SceneTransition";
+
 	public void RequestSceneTransitionInterstitial()
 	{
-		throw new NotImplementedException();
+		Interstitials.Request(SCENE_TRANSITION_PLACEMENT);
 	}
 }

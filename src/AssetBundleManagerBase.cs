@@ -4,5 +4,6 @@ public class AssetBundleManagerBase
 	{
 		public string Filename { get; set; }
 		public string URL { get; set; }
+		public int Version { get; set; }
 	}
 }

@@ -2,8 +2,10 @@ using UnityEngine;
 
 public class ChallengeChestAvatar : MonoBehaviour
 {
+	public FacebookPortrait portrait;
+
 	public void UpdatePortrait(string facebookId)
 	{
-		throw new System.NotImplementedException();
+		portrait.Load(facebookId);
 	}
 }

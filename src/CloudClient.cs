@@ -1,8 +1,19 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using UnityEngine;
 
+/// <summary>
+/// The device and the cloud user (registered against the Facebook id) are persisted in PlayerPrefs; the
+/// friends who play, with their public settings, are fetched on each registration update.
+/// </summary>
 public class CloudClient
 {
+	private const string DEVICE_KEY = "CloudDeviceId";
+	private const string USER_KEY = "CloudUserId";
+
 	private readonly FacebookClient facebookClient;
 
 	public CloudClient(FacebookClient facebookClient)
@@ -13,20 +24,36 @@ public class CloudClient
 	public event Action FriendsAndSettingsSynced;
 
 	public CloudDevice CachedDevice { get; private set; }
-	public bool HasValidUser { get { throw new NotImplementedException(); } }
+	public string UserId { get { return PlayerPrefs.GetString(USER_KEY, null); } }
+	public bool HasValidUser { get { return UserId != null; } }
+	public List<CloudUser> CachedFriends { get; private set; } = new List<CloudUser>();
 
 	public void ClearCachedAndPersistedUserData()
 	{
-		throw new NotImplementedException();
+		PlayerPrefs.DeleteKey(USER_KEY);
+		CachedFriends = new List<CloudUser>();
 	}
 
+	/// <summary>Registers the cloud user when logged in to Facebook, then the device, then fetches the friends.</summary>
 	public IEnumerator UpdateRegistrationCr()
 	{
-		throw new NotImplementedException();
+		if (facebookClient.IsSessionValid && !HasValidUser)
+			yield return TactileRequest.Send("registerUser", new { facebookId = facebookClient.CachedMe.Id }, response => PlayerPrefs.SetString(USER_KEY, (string)response["userId"]));
+		yield return TactileRequest.Send("registerDevice", new { deviceId = PlayerPrefs.GetString(DEVICE_KEY, null), userId = UserId }, response =>
+		{
+			CachedDevice = new CloudDevice { DeviceId = (string)response["deviceId"] };
+			PlayerPrefs.SetString(DEVICE_KEY, CachedDevice.DeviceId);
+		});
+		if (HasValidUser)
+			yield return TactileRequest.Send("getUsers", new { facebookIds = facebookClient.CachedFriends.ConvertAll(f => f.Id) }, response =>
+			{
+				CachedFriends = response.Deserialize<List<CloudUser>>(JsonSerializerOptions.Web);
+				FriendsAndSettingsSynced?.Invoke();
+			});
 	}
 
 	public PublicUserSettings GetSettingsForCloudUser(CloudUser user)
 	{
-		throw new NotImplementedException();
+		return user.PublicSettings;
 	}
 }

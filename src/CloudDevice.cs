@@ -1,3 +1,4 @@
 public class CloudDevice
 {
+	public string DeviceId { get; set; }
 }

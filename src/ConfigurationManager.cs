@@ -1,19 +1,27 @@
-using System;
 using System.Collections;
+using System.Text.Json;
+using UnityEngine;
 
 public class ConfigurationManager
 {
+	private const string PREFS_KEY = "Configuration";
+
 	private readonly CloudClient cloudClient;
 
 	public ConfigurationManager(CloudClient cloudClient)
 	{
 		this.cloudClient = cloudClient;
+		Config = JsonSerializer.Deserialize<Config>(PlayerPrefs.GetString(PREFS_KEY, "{}"), JsonSerializerOptions.Web);
 	}
 
-	public Config Config { get; private set; } = new Config();
+	public Config Config { get; private set; }
 
 	public IEnumerator LoadConfigurationCr()
 	{
-		throw new NotImplementedException();
+		yield return TactileRequest.Send("getConfiguration", new object(), response =>
+		{
+			PlayerPrefs.SetString(PREFS_KEY, response.ToJsonString());
+			Config = response.Deserialize<Config>(JsonSerializerOptions.Web);
+		});
 	}
 }

@@ -1,45 +1,69 @@
-using System;
+using System.Collections;
 using UnityEngine;
 
 public class EffectManager : MonoBehaviour
 {
+	public float effectDuration = 1f;
+
+	private GameObject effectsRoot;
+
 	public void Initialize(Director director)
 	{
-		throw new NotImplementedException();
+		effectsRoot = new GameObject("Effects");
+		effectsRoot.transform.parent = director.transform;
 	}
 
 	public void SpawnFlowerExplosion(Vector3 pos, int layer)
 	{
-		throw new NotImplementedException();
+		Spawn("FlowerExplosion", pos, layer, null);
 	}
 
 	public void SpawnBlast(Vector3 pos, int layer)
 	{
-		throw new NotImplementedException();
+		Spawn("Blast", pos, layer, null);
 	}
 
 	public void SpawnAwesomeMessage(Vector3 pos, int layer, string text)
 	{
-		throw new NotImplementedException();
+		Spawn("AwesomeMessage", pos, layer, text);
 	}
 
 	public void SpawnPresentMessage(Vector3 pos, int layer, string title, string text)
 	{
-		throw new NotImplementedException();
+		Spawn("PresentMessage", pos, layer, title + " " + text);
 	}
 
 	public void SpawnDriftingLabel(Vector3 pos, int layer, int points)
 	{
-		throw new NotImplementedException();
+		Spawn("DriftingLabel", pos, layer, points.ToString());
 	}
 
 	public void SpawnSnotBlast(Vector3 pos, int layer)
 	{
-		throw new NotImplementedException();
+		Spawn("SnotBlast", pos, layer, null);
 	}
 
 	public void SpawnHoneyBlast(Vector3 pos, int layer)
 	{
-		throw new NotImplementedException();
+		Spawn("HoneyBlast", pos, layer, null);
+	}
+
+	private void Spawn(string effectName, Vector3 pos, int layer, string text)
+	{
+		GameObject effect = new GameObject(effectName);
+		effect.transform.parent = effectsRoot.transform;
+		effect.transform.position = pos;
+		effect.layer = layer;
+		if (text != null)
+		{
+			effect.AddComponent<UILabel>().text = text;
+		}
+		FiberCtrl.Pool.Run(DestroyAfterCr(effect));
+	}
+
+	private IEnumerator DestroyAfterCr(GameObject effect)
+	{
+		yield return FiberHelper.Wait(effectDuration);
+		Destroy(effect);
 	}
 }

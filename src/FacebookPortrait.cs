@@ -1,9 +1,12 @@
+using Facebook;
 using UnityEngine;
 
 public class FacebookPortrait : MonoBehaviour
 {
+	public UITextureQuad picture;
+
 	public void Load(string facebookId)
 	{
-		throw new System.NotImplementedException();
+		picture.SetTexture(FB.GetPicture(facebookId));
 	}
 }

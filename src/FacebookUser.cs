@@ -1,3 +1,5 @@
 public class FacebookUser
 {
+	public string Id { get; set; }
+	public string Name { get; set; }
 }

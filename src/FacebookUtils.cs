@@ -1,6 +1,4 @@
-using System;
-
 public static class FacebookUtils
 {
-	public static bool IsLoggedInAndUserRegistered { get { throw new NotImplementedException(); } }
+	public static bool IsLoggedInAndUserRegistered { get { return Director.FacebookClient.IsSessionValid && Director.CloudClient.HasValidUser; } }
 }

@@ -1,9 +1,7 @@
-using System;
-
 public abstract class GameServiceClientBase
 {
 	public static GameServiceClientBase Create(bool useCloudSave, bool autoSignIn)
 	{
-		throw new NotImplementedException();
+		return new GooglePlayGameServiceClient(useCloudSave, autoSignIn);
 	}
 }

@@ -1,5 +1,6 @@
-using System;
-
+/// <summary>
+/// What a cell takes from the hits of one turn, merged by Hex.CalculateHitState.
+/// </summary>
 public class HitState
 {
 	public int timing;
@@ -12,6 +13,6 @@ public class HitState
 
 	public bool NeedResolving
 	{
-		get { throw new NotImplementedException(); }
+		get { return hasBeenHit; }
 	}
 }

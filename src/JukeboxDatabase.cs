@@ -25,6 +25,8 @@ public class JukeboxDatabase : ScriptableObject
 	public List<JukeboxEntry> entries = new List<JukeboxEntry>();
 	public List<MultiTrack> defaultMultiTracks = new List<MultiTrack>();
 
+	private List<MultiTrack> multiTracks = new List<MultiTrack>();
+
 	public bool HasSoundBundleLoaded
 	{
 		get { throw new NotImplementedException(); }
@@ -32,11 +34,11 @@ public class JukeboxDatabase : ScriptableObject
 
 	public List<MultiTrack> GetMultiTracks()
 	{
-		throw new NotImplementedException();
+		return multiTracks;
 	}
 
 	public void AddMultiTrack(MultiTrack track)
 	{
-		throw new NotImplementedException();
+		multiTracks.Add(track);
 	}
 }

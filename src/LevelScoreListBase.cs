@@ -1,17 +1,34 @@
+using System.Collections;
 using System.Collections.Generic;
+using Fibers;
 using UnityEngine;
 
+/// <summary>
+/// The leaderboard of a level on the level-failed screen, used for the level types in its tags: the
+/// player's best score for the level, filled in while the screen is up.
+/// </summary>
 public class LevelScoreListBase : MonoBehaviour
 {
 	public List<GameFlow.LevelType> leaderboardTypeTags;
+	public UILabel scoresLabel;
+
+	private Fiber fillFiber = new Fiber();
 
 	public void Initialize(int levelIndex)
 	{
-		throw new System.NotImplementedException();
+		fillFiber.Start(FillCr(levelIndex));
 	}
 
 	public void StopFibers()
 	{
-		throw new System.NotImplementedException();
+		fillFiber.Terminate();
+	}
+
+	IEnumerator FillCr(int levelIndex)
+	{
+		LevelDatabase.PersistedLevelData best;
+		Director.UserSettingsManager.LevelProgress.Levels.TryGetValue(levelIndex.ToString(), out best);
+		scoresLabel.text = string.Format(L.Get("Your best: {0}"), best == null ? 0 : best.points);
+		yield break;
 	}
 }

@@ -7,6 +7,6 @@ public class MapAvatar : MonoBehaviour
 
 	public void UpdateMe()
 	{
-		throw new System.NotImplementedException();
+		portrait.Load(Director.FacebookClient.CachedMe.Id);
 	}
 }

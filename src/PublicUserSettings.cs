@@ -1,4 +1,4 @@
 public class PublicUserSettings
 {
-	public int HighestCompletedChallengeLevel { get; set; }
+	public int HighestCompletedChallengeLevel { get; set; } = -1;
 }

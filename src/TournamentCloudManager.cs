@@ -1,5 +1,6 @@
-using System;
+using System.Collections;
 
+/// <summary>The standing in the joined tournament, refreshed from the cloud.</summary>
 public class TournamentCloudManager
 {
 	private readonly CloudClient cloudClient;
@@ -9,10 +10,20 @@ public class TournamentCloudManager
 		this.cloudClient = cloudClient;
 	}
 
-	public bool TournamentJoined { get { throw new NotImplementedException(); } }
+	public bool TournamentJoined { get; private set; }
+	public int Position { get; private set; }
 
 	public void Update()
 	{
-		throw new NotImplementedException();
+		FiberCtrl.Pool.Run(UpdateCr());
+	}
+
+	private IEnumerator UpdateCr()
+	{
+		yield return TactileRequest.Send("getTournament", new { userId = cloudClient.UserId }, response =>
+		{
+			TournamentJoined = (bool)response["joined"];
+			Position = (int)response["position"];
+		});
 	}
 }

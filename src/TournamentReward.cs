@@ -2,8 +2,12 @@ using UnityEngine;
 
 public class TournamentReward : MonoBehaviour
 {
+	public UISprite icon;
+	public UILabel amountLabel;
+
 	public void Init(string rewardKey, int amount)
 	{
-		throw new System.NotImplementedException();
+		icon.SpriteName = rewardKey;
+		amountLabel.text = amount + " " + L.Get(rewardKey);
 	}
 }

@@ -6,6 +6,13 @@ public static class ActivityManager
 	public static event Action onResumeEvent;
 	public static event Action<bool> onWindowFocusChangedEvent;
 
+	/// <summary>Stand-in only: drops every subscriber, for a fresh start.</summary>
+	public static void Reset()
+	{
+		onResumeEvent = null;
+		onWindowFocusChangedEvent = null;
+	}
+
 	/// <summary>Stand-in only: the app came back to the foreground.</summary>
 	public static void RaiseResume()
 	{

@@ -62,7 +62,13 @@ namespace Fibers
 				}
 				waiting = null;
 				IEnumerator top = stack.Peek();
-				if (!top.MoveNext())
+				bool more = top.MoveNext();
+				if (stack.Count == 0 || !ReferenceEquals(stack.Peek(), top))
+				{
+					// The routine terminated or restarted this fiber from inside its own step.
+					return stack.Count > 0;
+				}
+				if (!more)
 				{
 					stack.Pop();
 					continue;

@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine.Object: names, Unity's null semantics, Instantiate (deep clone) and Destroy.
+// Stand-in for UnityEngine.Object: names, Unity's null semantics, Instantiate (deep clone), Destroy and FindObjectsOfType.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -68,6 +69,20 @@ namespace UnityEngine
 			{
 				obj.destroyed = true;
 			}
+		}
+
+		/// <summary>The active components of type T in the scene, in creation order.</summary>
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			var result = new List<T>();
+			foreach (GameObject go in Engine.scene)
+			{
+				if (go.activeInHierarchy)
+				{
+					result.AddRange(go.components.OfType<T>());
+				}
+			}
+			return result.ToArray();
 		}
 
 		public static void DontDestroyOnLoad(Object target)

@@ -16,7 +16,8 @@ namespace UnityEngine
 		{
 			this.url = url;
 			cached = Caching.PathFor(url, version);
-			startFrame = Engine.frameCount;
+			// A version already in the cache is read at once; a download takes a few frames.
+			startFrame = File.Exists(cached) ? Engine.frameCount - Frames : Engine.frameCount;
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, int version)

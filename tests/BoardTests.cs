@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// Plays levels built here (set as level 0) through GameFlow and GameView, dragging as the host does.
+public class BoardTests
+{
+	static GameBoard Board { get { return GameBoard.Instance; } }
+
+	static Hex Cell(int i)
+	{
+		return Board.GetComponentsInChildren<Hex>().First(h => h.name == i.ToString());
+	}
+
+	/// Column 0 from the bottom holds the red cells given; the other cells cycle green, blue, yellow.
+	static void Play(int redCells, int limit = 10, int goal = 100000, LimitType limitType = LimitType.Moves, Action<int, Level.CellInfo> edit = null)
+	{
+		TestGame.Boot();
+		var level = new Level { limit = limit, limitType = limitType, goalAmount = goal, starThresholds = new[] { goal, 120, 100000 }, tutorialSteps = new List<TutorialStep>() };
+		for (int i = 0; i < 81; i++)
+		{
+			var cell = new Level.CellInfo { PieceColor = i < redCells ? PieceColor.Red : PieceColor.Green + i % 3 };
+			edit?.Invoke(i, cell);
+			level.cells.Add(cell);
+		}
+		Director.LevelDatabase.levels[0] = level;
+		GameFlow.StartNewGameFlow(new GameFlow.GameFlowData { levelId = 0, levelIndex = 0, titleText = "Level 1" });
+		TestGame.Run(2);
+	}
+
+	static void Drag(params int[] cells)
+	{
+		Camera camera = Director.Views.GetCamera();
+		for (int i = 0; i < cells.Length; i++)
+		{
+			UICamera.currentTouch.pos = camera.WorldToScreenPoint(Cell(cells[i]).transform.position);
+			Board.SendMessage(i == 0 ? "OnPress" : "OnDrag", i == 0 ? (object)true : Vector2.one);
+		}
+		Board.SendMessage("OnPress", false);
+		while (Board && Board.IsResolving)
+			TestGame.Run(0.1f);
+	}
+
+	static List<object> Cleared()
+	{
+		var cleared = new List<object>();
+		Director.GameEvents.OnGameEvent += e =>
+		{
+			if (e.type == GameEventType.ClearedPiece)
+				cleared.Add(e.context);
+		};
+		return cleared;
+	}
+
+	[Fact]
+	public void ChainOfThreeClearsScoresAndUsesAMove()
+	{
+		Play(3);
+		Piece[] pieces = { Cell(0).piece, Cell(1).piece, Cell(2).piece };
+		List<object> cleared = Cleared();
+		Drag(0, 1, 2);
+		Assert.Equal(pieces, cleared);
+		Assert.Equal(20 + 40 + 60, Director.Session.Points);
+		Assert.Equal(9, Director.Session.MovesLeft);
+		Assert.All(Enumerable.Range(0, 81), i => Assert.NotNull(Cell(i).piece));
+	}
+
+	[Fact]
+	public void ShortChainsAndChainsAcrossColoursDoNothing()
+	{
+		Play(2);
+		List<object> cleared = Cleared();
+		Drag(0, 1);
+		Drag(0, 1, 2);
+		Assert.Empty(cleared);
+		Assert.Equal(0, Director.Session.Points);
+		Assert.Equal(10, Director.Session.MovesLeft);
+	}
+
+	[Fact]
+	public void ChainOfSixFormsAPowerBeeThatFiresItsLineWhenCleared()
+	{
+		Play(6);
+		Drag(0, 1, 2, 3, 4, 5);
+		Hex beeCell = Board.GetCellsWithPieceType(PieceType.PowerBee).Single();
+		Piece bee = beeCell.piece;
+		Hex middle = beeCell.GetActiveNeighboors().First();
+		Hex first = middle.GetActiveNeighboors().First(h => h != beeCell);
+		middle.piece.PieceColor = first.piece.PieceColor = bee.PieceColor;
+		Direction line = bee.direction;
+		Piece[] hit = beeCell.GetRowOfNeighboors(line).Concat(beeCell.GetRowOfNeighboors(line.Opposite())).Select(h => h.piece).ToArray();
+		Assert.NotEmpty(hit);
+
+		List<object> cleared = Cleared();
+		Drag(int.Parse(first.name), int.Parse(middle.name), int.Parse(beeCell.name));
+		Assert.Contains(bee, cleared);
+		Assert.All(hit, p => Assert.Contains(p, cleared));
+	}
+
+	[Fact]
+	public void NoPossibleChainLeftFailsTheLevel()
+	{
+		Play(3, edit: (i, cell) =>
+		{
+			cell.dontSpawn = true;
+			if (i >= 3)
+				cell.cellType = CellType.Disabled;
+		});
+		Drag(0, 1, 2);
+		Assert.Same(GameSession.SessionState.NoMovesAvailable, Director.Session.State);
+		TestGame.Run(0.1f);
+		Assert.NotNull(TestGame.View<LevelFailedView>());
+	}
+
+	[Fact]
+	public void ReachingTheGoalCompletesTheLevelSavesStarsAndUnlocksTheNext()
+	{
+		Play(3, limit: 2, goal: 100);
+		Drag(0, 1, 2);
+		TestGame.Run(10);
+		Assert.NotNull(TestGame.View<MapView>());
+		Assert.Same(GameSession.SessionState.InActive, Director.Session.State);
+		LevelDatabase.PersistedLevelData saved = Director.UserSettingsManager.LevelProgress.Levels["0"];
+		Assert.Equal(2, saved.numStars);
+		Assert.True(saved.points > 120);
+		Assert.Equal(1, Director.UserSettingsManager.LatestUnlockedLevel);
+	}
+
+	[Fact]
+	public void RunningOutOfMovesFailsTakesALifeAndOffersReplayOrDismiss()
+	{
+		Play(3, limit: 1);
+		Drag(0, 1, 2);
+		TestGame.Run(0.1f);
+		Assert.Equal(4, Director.UserSettingsManager.Lives);
+		TestGame.Click(TestGame.View<LevelFailedView>(), "RetryButtonClicked");
+		TestGame.Run(2);
+		Assert.Null(TestGame.View<LevelFailedView>());
+		Assert.Equal(1, Director.Session.MovesLeft);
+
+		Drag(0, 1, 2);
+		TestGame.Run(0.1f);
+		Assert.Equal(3, Director.UserSettingsManager.Lives);
+		TestGame.Click(TestGame.View<LevelFailedView>(), "DismissClicked");
+		TestGame.Run(0.1f);
+		Assert.NotNull(TestGame.View<MapView>());
+		Assert.Null(TestGame.View<GameView>());
+	}
+
+	[Fact]
+	public void TimerLevelFailsWhenTheTimeRunsOut()
+	{
+		Play(3, limit: 3, limitType: LimitType.Seconds);
+		Assert.Null(TestGame.View<LevelFailedView>());
+		TestGame.Run(1.5f);
+		Assert.Same(GameSession.SessionState.NoMoreTime, Director.Session.State);
+		Assert.NotNull(TestGame.View<LevelFailedView>());
+	}
+}
