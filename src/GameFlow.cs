@@ -69,6 +69,8 @@ public static class GameFlow
 			}
 			yield return board.PlayVictoryAnimation();
 			SaveProgress(data);
+			if (data.levelType == LevelType.Challenge)
+				Director.ChallengeManager.ChallengeLevelCompleted(data.levelIndex);
 			BackToMap(data.levelType);
 			yield break;
 		}

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using Fibers;
 using UnityEngine;
@@ -42,7 +41,7 @@ public class MapView : UIView
 	/// </summary>
 	private IEnumerator ShowPopupsCr()
 	{
-		foreach (IMapViewPopup popup in new IMapViewPopup[] { Director.JukeboxManager, Director.DiscoDucksAdManager })
+		foreach (IMapViewPopup popup in new IMapViewPopup[] { Director.JukeboxManager, Director.DiscoDucksAdManager, Director.DailyQuestManager })
 		{
 			if (popup.ShouldShowPopup(this))
 			{
@@ -99,6 +98,16 @@ public class MapView : UIView
 
 	private void DailyQuestButtonClicked(UIEvent e)
 	{
-		throw new NotImplementedException();
+		if (!Director.DailyQuestManager.IsTodaysQuestAvailable)
+		{
+			return;
+		}
+		Director.Sounds.buttonTap.Play();
+		GameFlow.GameFlowData gameFlowData = new GameFlow.GameFlowData();
+		gameFlowData.levelId = Director.DailyQuestManager.TodaysQuestLevelId;
+		gameFlowData.levelIndex = gameFlowData.levelId;
+		gameFlowData.titleText = L.Get("Daily Quest");
+		gameFlowData.levelType = GameFlow.LevelType.DailyQuest;
+		GameFlow.StartNewGameFlow(gameFlowData);
 	}
 }
