@@ -258,7 +258,8 @@ public static class Program
 		}
 		views = open;
 		var now = new Dictionary<UILabel, string>(ReferenceEqualityComparer.Instance);
-		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+		// The points that drift up from every cleared cell are left out: dozens a turn.
+		foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => !PathOf(l.transform).Contains("DriftingLabel")))
 		{
 			now[label] = label.text;
 			if (!labels.TryGetValue(label, out string old) || old != label.text)

@@ -10,8 +10,10 @@ namespace UnityEngine
 	{
 		float played;
 		bool isPaused;
+		AudioClip playing;
 
-		public AudioClip clip { get; set; }
+		/// <summary>As in Unity, a new clip stops the source.</summary>
+		public AudioClip clip { get { return playing; } set { if (value != playing) { Stop(); } playing = value; } }
 		public float volume { get; set; } = 1;
 		public float pitch { get; set; } = 1;
 		public bool loop { get; set; }
