@@ -1,6 +1,4 @@
-using System;
-
 public class CurrencySystemManager
 {
-	public bool UseCurrencySystem { get { throw new NotImplementedException(); } }
+	public bool UseCurrencySystem { get; private set; } = true;
 }

@@ -9,6 +9,8 @@ using UnityEngine;
 /// </summary>
 public static class GameFlow
 {
+	const int UNLOCKED_BOOSTER_AMOUNT = 3;
+
 	public enum LevelType
 	{
 		Normal,
@@ -68,9 +70,14 @@ public static class GameFlow
 				yield return board.ResolveAfterMath();
 			}
 			yield return board.PlayVictoryAnimation();
+			int unlockedBefore = settings.LatestUnlockedLevel;
 			SaveProgress(data);
+			if (settings.LatestUnlockedLevel > unlockedBefore)
+				yield return GiveUnlockedBoosterCr(settings.LatestUnlockedLevel + 1);
 			if (data.levelType == LevelType.Challenge)
 				Director.ChallengeManager.ChallengeLevelCompleted(data.levelIndex);
+			if (data.levelType == LevelType.DailyQuest)
+				yield return Director.Views.ShowView<DailyQuestResultView>().WaitForClose();
 			BackToMap(data.levelType);
 			yield break;
 		}
@@ -121,6 +128,20 @@ public static class GameFlow
 			settings.LatestUnlockedLevel = Mathf.Max(settings.LatestUnlockedLevel, next);
 		}
 		settings.Save();
+	}
+
+	/// <summary>
+	/// A start booster that unlocks at the newly unlocked level nr is given, a few of it, and celebrated.
+	/// </summary>
+	static IEnumerator GiveUnlockedBoosterCr(int levelNr)
+	{
+		StartBoosterType unlocked = Director.LevelDatabase.GetBoosterUnlockingAt(levelNr);
+		if (unlocked == StartBoosterType.None)
+			yield break;
+		Booster booster = Director.BoostManager.GetBoosterFromRewardString(unlocked.ToString());
+		Director.BoostManager.AddBooster(booster, UNLOCKED_BOOSTER_AMOUNT);
+		Director.CelebrationManager.AddRewardForCelebration(booster.ToString(), UNLOCKED_BOOSTER_AMOUNT);
+		yield return Director.CelebrationManager.ShowCelebrationViewCr(RewardType.BoosterUnlock, false, booster.ToString());
 	}
 
 	static void BackToMap(LevelType levelType)

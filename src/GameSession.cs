@@ -36,7 +36,7 @@ public class GameSession
 	public int Points { get; private set; }
 
 	/// <summary>
-	/// Presents still to come out of the refills; the presents rules set it when a level starts.
+	/// Presents still to come out of the refills, as the PresentsManager allows them.
 	/// </summary>
 	public int PresentsToDrop { get; set; }
 
@@ -149,6 +149,10 @@ public class GameSession
 				if (e.context is Piece piece && piece.Type == PieceType.Jar)
 				{
 					jarsCollected++;
+				}
+				else if (e.context is Piece bomb && bomb.Type == PieceType.BombExtraMove)
+				{
+					MovesLeft++;
 				}
 				break;
 			case GameEventType.TurnResolved:

@@ -1,7 +1,12 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
+using UnityEngine;
 
+/// <summary>
+/// A golem stands on a lava pool. It starts stunned and wakes over two turns; awake, each turn it
+/// jumps onto a larva up to two cells away and leaves a new lava pool there, or, with nowhere to go,
+/// keeps its pool alive and laughs. Only a cascade removes it.
+/// </summary>
 public class Golem : Piece
 {
 	public enum CreatureState
@@ -18,26 +23,39 @@ public class Golem : Piece
 
 	public void ChangeState(CreatureState s)
 	{
-		throw new NotImplementedException();
+		State = s;
 	}
 
 	public IEnumerator AnimateRecovery()
 	{
-		throw new NotImplementedException();
+		return FiberAnimation.ScaleTransform(transform, Vector3.one * 1.2f, Vector3.one, null, 0.2f);
 	}
 
+	/// <summary>
+	/// A random target holding an untrapped larva that no golem stands on, or null.
+	/// </summary>
 	public Hex FindCellToMoveTo(List<Hex> targets, List<Golem> golems)
 	{
-		throw new NotImplementedException();
+		List<Hex> cells = targets.FindAll(c => c.piece != null && c.piece.Type == PieceType.Normal && !c.Trapped && !golems.Exists(g => g.currentCell == c));
+		return cells.Count > 0 ? cells[Random.Range(0, cells.Count)] : null;
 	}
 
 	public void PlaySpineAnimation(string name)
 	{
-		throw new NotImplementedException();
+		GetComponent<SkeletonAnimation>().AnimationName = name;
 	}
 
-	public IEnumerator AnimateJumpTo(Hex cell, bool b, float delay)
+	/// <summary>
+	/// A golem that escapes lands stunned; one that spreads lava lands awake.
+	/// </summary>
+	public IEnumerator AnimateJumpTo(Hex cell, bool escaped, float delay)
 	{
-		throw new NotImplementedException();
+		currentCell = cell;
+		if (escaped)
+		{
+			ChangeState(CreatureState.Stunned);
+		}
+		yield return FiberHelper.Wait(delay);
+		yield return FiberAnimation.MoveLocalTransform(transform, transform.localPosition, cell.transform.localPosition + Vector3.back * 4.9f);
 	}
 }

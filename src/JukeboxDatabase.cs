@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,10 +5,14 @@ public class JukeboxDatabase : ScriptableObject
 {
 	public class PersistedJukeboxData
 	{
-		public bool unlocked;
-		public bool listened;
-		public int bonusStars;
-		public int animatedStars;
+		[JsonSerializable("unlocked")]
+		public bool unlocked { get; set; }
+		[JsonSerializable("listened")]
+		public bool listened { get; set; }
+		[JsonSerializable("bonusStars")]
+		public int bonusStars { get; set; }
+		[JsonSerializable("animatedStars")]
+		public int animatedStars { get; set; }
 	}
 
 	public class PersistableState
@@ -19,6 +22,7 @@ public class JukeboxDatabase : ScriptableObject
 			JukeboxItems = new Dictionary<string, PersistedJukeboxData>();
 		}
 
+		[JsonSerializable("items", JsonOption.Container, typeof(PersistedJukeboxData))]
 		public Dictionary<string, PersistedJukeboxData> JukeboxItems { get; set; }
 	}
 
@@ -27,9 +31,12 @@ public class JukeboxDatabase : ScriptableObject
 
 	private List<MultiTrack> multiTracks = new List<MultiTrack>();
 
+	/// <summary>
+	/// True once every song that is not downloaded on its own has its track in the active list.
+	/// </summary>
 	public bool HasSoundBundleLoaded
 	{
-		get { throw new NotImplementedException(); }
+		get { return entries.TrueForAll(e => e.downloadIndividually || multiTracks.Exists(t => t.Id == e.songId)); }
 	}
 
 	public List<MultiTrack> GetMultiTracks()

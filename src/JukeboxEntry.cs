@@ -13,11 +13,11 @@ public class JukeboxEntry
 
 	public int SortByLevelDescending(JukeboxEntry x, JukeboxEntry y)
 	{
-		throw new NotImplementedException();
+		return y.minLevelNumber.CompareTo(x.minLevelNumber);
 	}
 
 	public int SortByLevelAscending(JukeboxEntry x, JukeboxEntry y)
 	{
-		throw new NotImplementedException();
+		return x.minLevelNumber.CompareTo(y.minLevelNumber);
 	}
 }

@@ -10,6 +10,8 @@ public class MapView : UIView
 
 	public float dotSpacing = 90f;
 
+	public GameObject discoDucksButton;
+
 	private Fiber popupFiber = new Fiber();
 
 	protected override void ViewWillAppear()
@@ -34,6 +36,11 @@ public class MapView : UIView
 	protected override void ViewWillDisappear()
 	{
 		popupFiber.Terminate();
+	}
+
+	private void Update()
+	{
+		discoDucksButton.SetActive(Director.DiscoDucksAdManager.ShouldShowDiscoDucksButton);
 	}
 
 	/// <summary>
@@ -89,6 +96,11 @@ public class MapView : UIView
 	private void JukeboxButtonClicked(UIEvent e)
 	{
 		Director.Views.FadeAndSwitchView<JukeboxView>();
+	}
+
+	private void DiscoDucksButtonClicked(UIEvent e)
+	{
+		FiberCtrl.Pool.Run(Director.DiscoDucksAdManager.ShowDiscoDucksAd());
 	}
 
 	private void ChallengeButtonClicked(UIEvent e)

@@ -33,6 +33,12 @@ public class Piece : MonoBehaviour
 	/// </summary>
 	public List<HitCause> hitBy;
 
+	/// <summary>
+	/// Whether the piece falls into free cells below it; webs, rocks, lava pools, factories and frozen
+	/// babees stay where they are.
+	/// </summary>
+	public bool gravity = true;
+
 	private PieceType type;
 
 	/// <summary>
@@ -143,7 +149,7 @@ public class Piece : MonoBehaviour
 
 	public virtual bool HasGravity()
 	{
-		return true;
+		return gravity;
 	}
 
 	public bool DidTravelThisIteration(int iteration)

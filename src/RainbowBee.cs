@@ -1,14 +1,22 @@
-using System;
-
+/// <summary>
+/// A flower (PieceType.Flower) goes with larvae of any colour, so a chain may run through it. It
+/// closes while a move resolves and opens in the next colour.
+/// </summary>
 public class RainbowBee : Piece
 {
+	public override bool CompatibleWithColor(PieceColor c)
+	{
+		return true;
+	}
+
 	public void PreMove()
 	{
-		throw new NotImplementedException();
+		GetComponent<SkeletonAnimation>().AnimationName = "close";
 	}
 
 	public void PostMove()
 	{
-		throw new NotImplementedException();
+		PieceColor = PieceColor.Red + ((int)PieceColor - (int)PieceColor.Red + 1) % Director.Session.Level.numEnabledColors;
+		GetComponent<SkeletonAnimation>().AnimationName = "open";
 	}
 }

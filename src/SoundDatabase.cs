@@ -1,4 +1,4 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class SoundDatabase : ScriptableObject
@@ -16,9 +16,10 @@ public class SoundDatabase : ScriptableObject
 	public SoundDefinition removeSnot;
 	public SoundDefinition spawnBonusBuzz;
 	public SoundDefinition gameComplete;
+	public List<MultiTrack> victoryMultiTracks = new List<MultiTrack>();
 
 	public MultiTrack GetRandomVictoryMultiTrack()
 	{
-		throw new NotImplementedException();
+		return victoryMultiTracks[Random.Range(0, victoryMultiTracks.Count)];
 	}
 }

@@ -18,6 +18,8 @@ public class UserSettingsManager
 	private bool hasLoadedSettingsThisSession;
 	private bool syncInProgress;
 	private string cloudSettings;
+	private bool loading;
+	private JukeboxDatabase.PersistableState jukeboxDatabaseState = new JukeboxDatabase.PersistableState();
 
 	public UserSettingsManager(CloudClient cloudClient)
 	{
@@ -42,8 +44,13 @@ public class UserSettingsManager
 	public int LatestUnlockedLevel { get; set; }
 	[JsonSerializable("disableBackgroundMusic")]
 	public bool DisableBackgroundMusic { get; set; }
+	/// <summary>Saved on every assignment: JukeboxManager writes it back after each change.</summary>
 	[JsonSerializable("jukebox")]
-	public JukeboxDatabase.PersistableState JukeboxDatabaseState { get; set; } = new JukeboxDatabase.PersistableState();
+	public JukeboxDatabase.PersistableState JukeboxDatabaseState
+	{
+		get { return jukeboxDatabaseState; }
+		set { jukeboxDatabaseState = value; if (!loading) Save(); }
+	}
 	[JsonSerializable("boosters", JsonOption.Container, typeof(int))]
 	public Dictionary<string, int> Boosters { get; set; } = new Dictionary<string, int>();
 	[JsonSerializable("tournamentTickets", JsonOption.Container, typeof(int))]
@@ -139,8 +146,10 @@ public class UserSettingsManager
 	private void LoadFrom(string json)
 	{
 		JsonObject node = JsonNode.Parse(json).AsObject();
+		loading = true;
 		foreach (PropertyInfo p in GetType().GetProperties())
 			if (p.GetCustomAttribute<JsonSerializable>() is JsonSerializable a && node.TryGetPropertyValue(a.Name, out JsonNode value))
 				p.SetValue(this, JsonSerialization.FromJson(value.ToJsonString(), p.PropertyType));
+		loading = false;
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (sign-in and social): logs in as the account of StubData/Facebook/facebook.json; prints "facebook login <name>" and "facebook request <data> to <ids>".
+// Stand-in for the Facebook SDK (sign-in and social): logs in as the account of StubData/Facebook/facebook.json; prints "facebook login <name>", "facebook request <data> to <ids>" and "facebook feed <message>".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +10,7 @@ namespace Facebook
 {
 	/// <summary>
 	/// API paths: "me" → {id, name}; "me/friends" → [{id, name}]; "me/apprequests" → the incoming requests not deleted,
-	/// [{id, from: {id, name}, data}]. The session (logged in, deleted and sent requests) is kept in
+	/// [{id, from: {id, name}, data}]. The session (logged in, deleted and sent requests, feed posts) is kept in
 	/// &lt;persistentDataPath&gt;/Facebook/session.json.
 	/// </summary>
 	public static class FB
@@ -80,6 +80,16 @@ namespace Facebook
 			Save();
 			Console.WriteLine("facebook request " + data + " to " + string.Join(",", to));
 			return id;
+		}
+
+		/// <summary>Posts a story to the logged-in user's feed, through the share dialog or directly.</summary>
+		public static void Feed(string message, bool dialog)
+		{
+			if (!IsLoggedIn)
+				throw new InvalidOperationException("not logged in");
+			(Session["posts"] ??= new JsonArray()).AsArray().Add(new JsonObject { ["message"] = message, ["dialog"] = dialog });
+			Save();
+			Console.WriteLine("facebook feed " + message);
 		}
 
 		/// <summary>A blank portrait of the user.</summary>

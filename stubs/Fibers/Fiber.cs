@@ -12,8 +12,8 @@ namespace Fibers
 	}
 
 	/// <summary>`yield return null` waits a frame, a nested IEnumerator runs at once as a sub-coroutine,
-	/// a WWW waits until it is done. Start does not step: a Default fiber takes its first step in the next
-	/// frame, a Manual one at its first Step().</summary>
+	/// a WWW waits until it is done. Start runs a Default fiber's first step at once, then once a frame;
+	/// a Manual one runs only at each Step().</summary>
 	public class Fiber
 	{
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -43,6 +43,7 @@ namespace Fibers
 			if (bucket == FiberBucket.Default)
 			{
 				FiberUpdater.Add(this);
+				Step();
 			}
 		}
 

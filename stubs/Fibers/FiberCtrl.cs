@@ -12,10 +12,12 @@ public class FiberPool
 	/// <summary>Starts the routine on a new Default fiber; its first step comes with the next frame unless runImmediately.</summary>
 	public void Run(IEnumerator routine, bool runImmediately = false)
 	{
-		var fiber = new Fiber(routine, FiberBucket.Default);
-		if (runImmediately)
-		{
-			fiber.Step();
-		}
+		new Fiber(runImmediately ? routine : NextFrame(routine), FiberBucket.Default);
+	}
+
+	static IEnumerator NextFrame(IEnumerator routine)
+	{
+		yield return null;
+		yield return routine;
 	}
 }
