@@ -218,7 +218,7 @@ public static class Program
 		Console.WriteLine("music " + Music());
 	}
 
-	/// <summary>A larva is its colour's initial, another piece the first two letters of its kind (+ colour).</summary>
+	/// <summary>A larva is its colour's initial, another piece the first two letters of its kind (+ colour); +Sp, +Sl, +Go a creature on the cell.</summary>
 	static string Token(Hex cell)
 	{
 		if (cell.Disabled)
@@ -227,6 +227,13 @@ public static class Program
 		}
 		Piece p = cell.piece;
 		string token = p == null ? "." : (p.Type == PieceType.Normal ? "" : p.Type.ToString().Substring(0, 2)) + (p.Type.HasColor() ? p.PieceColor.ToString().Substring(0, 1) : "");
+		foreach (Piece c in UnityEngine.Object.FindObjectsOfType<Piece>())
+		{
+			if ((c as WebSpider)?.currentCell == cell || (c as Slug)?.currentCell == cell || (c as Golem)?.currentCell == cell)
+			{
+				token += "+" + c.Type.ToString().Substring(0, 2);
+			}
+		}
 		return token + (cell.Trapped ? "#" : "") + (cell.Slimed > 0 ? "~" + cell.Slimed : "");
 	}
 

@@ -109,8 +109,7 @@ public class GameView : UIView
 	}
 
 	/// <summary>
-	/// Uses the booster named by the button; the bomber's button also cancels a bomber waiting for its
-	/// cell.
+	/// Uses the booster named by the button; while a bomber waits for its cell, a click cancels it.
 	/// </summary>
 	void BoosterClicked(UIEvent e)
 	{
@@ -168,7 +167,7 @@ public class GameView : UIView
 	IEnumerator BoosterEffect(Hex cell)
 	{
 		Director.Effects.SpawnBlast(cell.transform.position, cell.gameObject.layer);
-		yield return FiberHelper.Wait(0.2f);
+		yield return FiberHelper.Wait(0.1f);
 	}
 
 	void UpdateLabels()
