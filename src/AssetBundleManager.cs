@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Text.Json;
-using System.Text.Json.Nodes;
 using UnityEngine;
 
 /// <summary>
@@ -13,13 +12,11 @@ public class AssetBundleManager : AssetBundleManagerBase
 	public const string LEVEL_DATABASE_BUNDLE_ID = "leveldatabase";
 	private const string PREFS_KEY = "LevelDatabaseBundleInUse";
 
-	private readonly CloudClient cloudClient;
 	private AssetBundleInfo levelDatabaseInUse;
 	private LevelDatabaseBundle pendingLevelDatabaseBundle;
 
 	public AssetBundleManager(CloudClient cloudClient)
 	{
-		this.cloudClient = cloudClient;
 		levelDatabaseInUse = JsonSerializer.Deserialize<AssetBundleInfo>(PlayerPrefs.GetString(PREFS_KEY, "{}"));
 		if (levelDatabaseInUse.URL != null)
 			FiberCtrl.Pool.Run(LoadLevelDatabaseBundleCr(levelDatabaseInUse), true);

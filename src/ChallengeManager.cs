@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -38,8 +37,7 @@ public class ChallengeManager
 	{
 		get
 		{
-			FieldInfo levels = typeof(LevelDatabase).GetField("coOpLevels" + Config.PeriodId);
-			return levels != null && levels.GetValue(Director.LevelDatabase) is List<Level> list && list.Count > 0;
+			return typeof(LevelDatabase).GetField("coOpLevels" + Config.PeriodId)?.GetValue(Director.LevelDatabase) is List<Level> list && list.Count > 0;
 		}
 	}
 

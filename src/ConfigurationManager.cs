@@ -6,11 +6,8 @@ public class ConfigurationManager
 {
 	private const string PREFS_KEY = "Configuration";
 
-	private readonly CloudClient cloudClient;
-
 	public ConfigurationManager(CloudClient cloudClient)
 	{
-		this.cloudClient = cloudClient;
 		Config = JsonSerializer.Deserialize<Config>(PlayerPrefs.GetString(PREFS_KEY, "{}"), JsonSerializerOptions.Web);
 	}
 

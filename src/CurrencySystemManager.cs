@@ -1,4 +1,4 @@
 public class CurrencySystemManager
 {
-	public bool UseCurrencySystem { get; private set; } = true;
+	public bool UseCurrencySystem { get; } = true;
 }

@@ -33,7 +33,7 @@ public class DailyQuestManager : IMapViewPopup
 				mainId--;
 			}
 			List<Level> quests = Director.LevelDatabase.levels[mainId].questLevels;
-			return LevelDatabaseUtilities.QUEST_LEVEL_ID_BASE + mainId * LevelDatabaseUtilities.LIST_SIZE + Today % quests.Count;
+			return Director.Levels.GetLevelId(quests[Today % quests.Count]);
 		}
 	}
 

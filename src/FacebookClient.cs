@@ -9,19 +9,8 @@ public class FacebookClient
 {
 	private const string ME_KEY = "FacebookMe";
 
-	private readonly string appId;
-	private readonly string appNamespace;
-	private readonly string urlSuffix;
-	private readonly string redirectUrl;
-	private readonly string openGraphVersion;
-
 	public FacebookClient(string appId, string appNamespace, string urlSuffix, string redirectUrl, string openGraphVersion)
 	{
-		this.appId = appId;
-		this.appNamespace = appNamespace;
-		this.urlSuffix = urlSuffix;
-		this.redirectUrl = redirectUrl;
-		this.openGraphVersion = openGraphVersion;
 		FB.Init(appId);
 	}
 

@@ -841,7 +841,7 @@ public partial class GameBoard : MonoBehaviour
 	
 	void OnDrag(Vector2 delta) {
 
-		if (IsResolving) {
+		if (IsResolving || Director.Session.State != GameSession.SessionState.Playing) {
 			return;
 		}
 

@@ -1,9 +1,6 @@
 public class GameStatistics
 {
-	private readonly GameEventManager gameEventManager;
-
 	public GameStatistics(GameEventManager gameEventManager)
 	{
-		this.gameEventManager = gameEventManager;
 	}
 }

@@ -45,16 +45,9 @@ public class Golem : Piece
 		GetComponent<SkeletonAnimation>().AnimationName = name;
 	}
 
-	/// <summary>
-	/// A golem that escapes lands stunned; one that spreads lava lands awake.
-	/// </summary>
 	public IEnumerator AnimateJumpTo(Hex cell, bool escaped, float delay)
 	{
 		currentCell = cell;
-		if (escaped)
-		{
-			ChangeState(CreatureState.Stunned);
-		}
 		yield return FiberHelper.Wait(delay);
 		yield return FiberAnimation.MoveLocalTransform(transform, transform.localPosition, cell.transform.localPosition + Vector3.back * 4.9f);
 	}

@@ -1,5 +1,4 @@
 public enum JsonOption
 {
-	None,
 	Container
 }

@@ -4,8 +4,6 @@ using System;
 public class JsonSerializable : Attribute
 {
 	public string Name { get; private set; }
-	public JsonOption Option { get; private set; }
-	public Type ElementType { get; private set; }
 
 	public JsonSerializable(string name)
 	{
@@ -15,7 +13,5 @@ public class JsonSerializable : Attribute
 	public JsonSerializable(string name, JsonOption option, Type elementType)
 	{
 		Name = name;
-		Option = option;
-		ElementType = elementType;
 	}
 }

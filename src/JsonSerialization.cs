@@ -17,12 +17,12 @@ public static class JsonSerialization
 
 	public static T FromJson<T>(string json) where T : new()
 	{
-		return (T)FromJson(json, typeof(T));
+		return (T)FromNode(JsonNode.Parse(json), typeof(T));
 	}
 
-	public static object FromJson(string json, Type type)
+	public static void FromJsonOverwrite(string json, object o)
 	{
-		return FromNode(JsonNode.Parse(json), type);
+		Overwrite(JsonNode.Parse(json), o);
 	}
 
 	private static JsonNode ToNode(object o)
@@ -84,15 +84,20 @@ public static class JsonSerialization
 		}
 		else
 		{
-			foreach (PropertyInfo p in type.GetProperties())
-			{
-				JsonSerializable a = p.GetCustomAttribute<JsonSerializable>();
-				if (a != null && node.AsObject().TryGetPropertyValue(a.Name, out JsonNode value))
-				{
-					p.SetValue(o, FromNode(value, p.PropertyType));
-				}
-			}
+			Overwrite(node, o);
 		}
 		return o;
+	}
+
+	private static void Overwrite(JsonNode node, object o)
+	{
+		foreach (PropertyInfo p in o.GetType().GetProperties())
+		{
+			JsonSerializable a = p.GetCustomAttribute<JsonSerializable>();
+			if (a != null && node.AsObject().TryGetPropertyValue(a.Name, out JsonNode value))
+			{
+				p.SetValue(o, FromNode(value, p.PropertyType));
+			}
+		}
 	}
 }

@@ -17,13 +17,8 @@ public class JukeboxDatabase : ScriptableObject
 
 	public class PersistableState
 	{
-		public PersistableState()
-		{
-			JukeboxItems = new Dictionary<string, PersistedJukeboxData>();
-		}
-
 		[JsonSerializable("items", JsonOption.Container, typeof(PersistedJukeboxData))]
-		public Dictionary<string, PersistedJukeboxData> JukeboxItems { get; set; }
+		public Dictionary<string, PersistedJukeboxData> JukeboxItems { get; set; } = new Dictionary<string, PersistedJukeboxData>();
 	}
 
 	public List<JukeboxEntry> entries = new List<JukeboxEntry>();

@@ -10,7 +10,6 @@ public class LeaderboardManager
 		public string FacebookId { get; set; }
 		public int LevelId { get; set; }
 		public int Points { get; set; }
-		public int Stars { get; set; }
 	}
 
 	private readonly CloudClient cloudClient;

@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// The leaderboard of a level on the level-failed screen, used for the level types in its tags: the
-/// player's best score for the level, filled in while the screen is up.
+/// player's best score for the level and the friends' cached scores, filled in while the screen is up.
 /// </summary>
 public class LevelScoreListBase : MonoBehaviour
 {
@@ -28,7 +28,13 @@ public class LevelScoreListBase : MonoBehaviour
 	{
 		LevelDatabase.PersistedLevelData best;
 		Director.UserSettingsManager.LevelProgress.Levels.TryGetValue(levelIndex.ToString(), out best);
-		scoresLabel.text = string.Format(L.Get("Your best: {0}"), best == null ? 0 : best.points);
+		string text = string.Format(L.Get("Your best: {0}"), best == null ? 0 : best.points);
+		foreach (LeaderboardManager.CloudScore score in Director.LeaderboardManager.GetCachedScores(levelIndex))
+		{
+			FacebookUser friend = Director.FacebookClient.CachedFriends.Find(f => f.Id == score.FacebookId);
+			text += "\n" + (friend == null ? score.FacebookId : friend.Name) + ": " + score.Points;
+		}
+		scoresLabel.text = text;
 		yield break;
 	}
 }

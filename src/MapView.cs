@@ -59,10 +59,6 @@ public class MapView : UIView
 
 	private void UpdateDots()
 	{
-		foreach (Transform oldDot in dotsPivot.transform)
-		{
-			Destroy(oldDot.gameObject);
-		}
 		int numberOfDots = Mathf.Min(Director.Levels.GetFarthestUnlockedLevelNr(), Director.MapViewManager.NumberOfLevels);
 		for (int levelNr = 1; levelNr <= numberOfDots; levelNr++)
 		{

@@ -80,7 +80,7 @@ public class PowerBee : Piece
 
 	static HitInfo Cascade(HitInfo hit, int step)
 	{
-		return new HitInfo { cause = HitCause.Cascade, timing = hit.timing + step, preview = hit.preview, afterMath = hit.afterMath, dragChainLength = 1 };
+		return new HitInfo { cause = HitCause.Cascade, timing = hit.timing + step, preview = hit.preview };
 	}
 
 	public IEnumerator AnimateFlyout(int index, float tweenX)

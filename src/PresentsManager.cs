@@ -6,11 +6,8 @@ public class PresentsManager
 {
 	const int PRESENT_MOVE_SIZE = 10;
 
-	private readonly GameEventManager gameEventManager;
-
 	public PresentsManager(GameEventManager gameEventManager)
 	{
-		this.gameEventManager = gameEventManager;
 		gameEventManager.OnGameEvent += HandleGameEvent;
 	}
 

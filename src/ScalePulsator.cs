@@ -4,7 +4,7 @@ using UnityEngine;
 public class ScalePulsator : MonoBehaviour
 {
 	public float speed;
-	public Vector3 scaleInfluence;
+	public Vector2 scaleInfluence;
 
 	private Vector3 baseScale;
 	private float time;
@@ -18,6 +18,6 @@ public class ScalePulsator : MonoBehaviour
 	{
 		time += Time.deltaTime;
 		float pulse = MathF.Sin(time * speed * 2f * MathF.PI);
-		transform.localScale = new Vector3(baseScale.x * (1f + pulse * scaleInfluence.x), baseScale.y * (1f + pulse * scaleInfluence.y), baseScale.z * (1f + pulse * scaleInfluence.z));
+		transform.localScale = new Vector3(baseScale.x * (1f + pulse * scaleInfluence.x), baseScale.y * (1f + pulse * scaleInfluence.y), baseScale.z);
 	}
 }

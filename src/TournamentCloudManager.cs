@@ -1,6 +1,5 @@
 using System.Collections;
 
-/// <summary>The standing in the joined tournament, refreshed from the cloud.</summary>
 public class TournamentCloudManager
 {
 	private readonly CloudClient cloudClient;
@@ -11,7 +10,6 @@ public class TournamentCloudManager
 	}
 
 	public bool TournamentJoined { get; private set; }
-	public int Position { get; private set; }
 
 	public void Update()
 	{
@@ -20,10 +18,6 @@ public class TournamentCloudManager
 
 	private IEnumerator UpdateCr()
 	{
-		yield return TactileRequest.Send("getTournament", new { userId = cloudClient.UserId }, response =>
-		{
-			TournamentJoined = (bool)response["joined"];
-			Position = (int)response["position"];
-		});
+		yield return TactileRequest.Send("getTournament", new { userId = cloudClient.UserId }, response => TournamentJoined = (bool)response["joined"]);
 	}
 }

@@ -7,11 +7,8 @@ using System.Collections.Generic;
 /// </summary>
 public class TournamentManager
 {
-	private readonly TimeStampManager timeStampManager;
-
 	public TournamentManager(TimeStampManager timeStampManager)
 	{
-		this.timeStampManager = timeStampManager;
 	}
 
 	public TournamentRank GetCurrentRank()

@@ -4,29 +4,20 @@ public class UIScrollablePanel : MonoBehaviour
 {
 	public Rect autoContentSizeLimits;
 
-	[SerializeField]
-	private Transform scrollRoot;
 	private Vector2 totalContentSize;
 
-	public Transform ScrollRoot
-	{
-		get { return scrollRoot; }
-	}
+	public Transform ScrollRoot { get; private set; }
 
 	private void Awake()
 	{
-		if (scrollRoot == null)
-		{
-			scrollRoot = new GameObject("ScrollRoot").transform;
-			scrollRoot.parent = transform;
-			scrollRoot.localPosition = Vector3.zero;
-			scrollRoot.gameObject.layer = gameObject.layer;
-		}
+		ScrollRoot = new GameObject("ScrollRoot").transform;
+		ScrollRoot.parent = transform;
+		ScrollRoot.localPosition = Vector3.zero;
 	}
 
 	public void SetScroll(Vector3 scroll, bool immediate)
 	{
-		scrollRoot.localPosition = scroll;
+		ScrollRoot.localPosition = scroll;
 	}
 
 	public void SetTotalContentSize(float width, float height)
@@ -38,9 +29,9 @@ public class UIScrollablePanel : MonoBehaviour
 	{
 		foreach (Transform child in transform)
 		{
-			if (child != scrollRoot)
+			if (child != ScrollRoot)
 			{
-				child.parent = scrollRoot;
+				child.parent = ScrollRoot;
 			}
 		}
 	}

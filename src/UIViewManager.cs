@@ -53,7 +53,7 @@ public class UIViewManager
 		{
 			layer = Mathf.Max(layer, s.view.gameObject.layer + 1);
 		}
-		var state = new UIViewState { view = Create<T>(layer) ?? throw new InvalidOperationException("No prefab Views/" + typeof(T).Name) };
+		var state = new UIViewState { view = Create<T>(layer) };
 		views.Add(state);
 		state.view.Appear(parameters);
 		return state;
@@ -100,10 +100,6 @@ public class UIViewManager
 		if (!overlays.TryGetValue(typeof(T), out (UIView view, int holders) overlay))
 		{
 			overlay.view = Create<T>(31 - overlays.Count);
-			if (overlay.view == null)
-			{
-				return null;
-			}
 			overlay.view.Appear(new object[0]);
 		}
 		overlays[typeof(T)] = (overlay.view, overlay.holders + 1);
@@ -139,12 +135,7 @@ public class UIViewManager
 
 	private T Create<T>(int layer) where T : UIView
 	{
-		var prefab = (GameObject)Resources.Load("Views/" + typeof(T).Name, typeof(GameObject));
-		if (prefab == null)
-		{
-			return null;
-		}
-		var go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+		var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Views/" + typeof(T).Name, typeof(GameObject)));
 		go.SetLayerRecursively(layer);
 		Localize(go.transform);
 		return go.GetComponent<T>();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 
@@ -145,11 +144,8 @@ public class UserSettingsManager
 
 	private void LoadFrom(string json)
 	{
-		JsonObject node = JsonNode.Parse(json).AsObject();
 		loading = true;
-		foreach (PropertyInfo p in GetType().GetProperties())
-			if (p.GetCustomAttribute<JsonSerializable>() is JsonSerializable a && node.TryGetPropertyValue(a.Name, out JsonNode value))
-				p.SetValue(this, JsonSerialization.FromJson(value.ToJsonString(), p.PropertyType));
+		JsonSerialization.FromJsonOverwrite(json, this);
 		loading = false;
 	}
 }

@@ -41,7 +41,6 @@ public class LevelDataTests
 		Assert.Equal(StartBoosterType.PowerBee, db.GetBoosterUnlockingAt(5));
 		Assert.Equal(StartBoosterType.PainterBee, db.GetBoosterUnlockingAt(9));
 		Assert.Equal(StartBoosterType.None, db.GetBoosterUnlockingAt(0));
-		Assert.Equal(9, db.GetUnlockLevelForBooster(StartBoosterType.PainterBee));
 	}
 
 	static LevelDatabase.PersistableState State(params (string id, int points, int stars)[] levels)

@@ -65,4 +65,19 @@ public class SocialTests
 		Assert.True(Director.GateManager.IsUserAlreadyAGateKeyGiver("1001"));
 		Assert.False(Director.GateManager.IsUserAlreadyAGateKeyGiver("1003"));
 	}
+
+	[Fact]
+	public void TheLevelFailedLeaderboardListsTheFriendsCachedScores()
+	{
+		TestGame.Boot();
+		TestGame.Run(1);
+		LogInAndSync();
+		ActivityManager.RaiseResume();
+		TestGame.Run(2);
+
+		Director.Views.ShowView<LevelFailedView>(new GameFlow.GameFlowData { levelIndex = 0, titleText = "Level 1", levelType = GameFlow.LevelType.Normal });
+		TestGame.Run(0.1f);
+		string scores = TestGame.View<LevelFailedView>().GetComponentsInChildren<LevelScoreListBase>()[0].scoresLabel.text;
+		Assert.EndsWith("Anna Berg: 4200\nBen Holm: 3100", scores);
+	}
 }

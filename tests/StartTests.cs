@@ -1,3 +1,4 @@
+using UnityEngine;
 using Xunit;
 
 public class StartTests
@@ -28,9 +29,37 @@ public class StartTests
 		Director.Views.FadeAndSwitchView<MapView>();
 
 		Assert.False(Director.AssetBundleManager.HasPendingNewLevelDatabaseBundle);
-		Assert.Equal(5, Director.LevelDatabase.levels.Count);
+		Assert.Equal(16, Director.LevelDatabase.levels.Count);
 		Assert.Equal(20, Director.Levels.GetLevel(0).limit);
 		Assert.Equal(new[] { 4 }, Director.MapViewSetup.gateLevels);
 		Assert.Equal("leveldatabase-android-2.assetbundle", Director.LevelDatabase.AssetBundleFilename);
+	}
+
+	[Fact]
+	public void ResumeRunsAFullSyncAgainOnceNoLevelIsPlaying()
+	{
+		TestGame.Boot();
+		TestGame.Run(1);
+		Assert.True(Director.HasSyncedFullThisSession);
+
+		Director.Session.SetState(GameSession.SessionState.Playing);
+		ActivityManager.RaiseResume();
+		TestGame.Run(2);
+		Assert.False(Director.HasSyncedFullThisSession);
+		Assert.True(Director.SyncCloudInProgress);
+
+		Director.Session.SetState(GameSession.SessionState.InActive);
+		TestGame.Run(1);
+		Assert.True(Director.HasSyncedFullThisSession);
+		Assert.False(Director.SyncCloudInProgress);
+	}
+
+	[Fact]
+	public void FocusRealignsTheOrientationFromTheDeviceRotation()
+	{
+		TestGame.Boot();
+		Screen.orientation = ScreenOrientation.Portrait;
+		ActivityManager.RaiseWindowFocusChanged(true);
+		Assert.Equal(ScreenOrientation.LandscapeRight, Screen.orientation);
 	}
 }

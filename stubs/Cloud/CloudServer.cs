@@ -39,7 +39,7 @@ namespace Cloud
 			var request = new CloudRequest();
 			try
 			{
-				request.Response = Handle(method, JsonNode.Parse(body) ?? new JsonObject())?.ToJsonString() ?? "{}";
+				request.Response = Handle(method, JsonNode.Parse(body)).ToJsonString();
 			}
 			catch (Exception e)
 			{

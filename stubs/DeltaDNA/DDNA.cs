@@ -19,7 +19,7 @@ namespace DeltaDNA
 
 		public void RecordEvent(string name, Dictionary<string, object> parameters)
 		{
-			string line = "ddna " + name + " " + JsonSerializer.Serialize(parameters ?? new Dictionary<string, object>());
+			string line = "ddna " + name + " " + JsonSerializer.Serialize(parameters);
 			Directory.CreateDirectory(Application.persistentDataPath);
 			File.AppendAllText(Path.Combine(Application.persistentDataPath, "ddna-events.log"), line + "\n");
 			Console.WriteLine(line);

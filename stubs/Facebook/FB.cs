@@ -71,15 +71,13 @@ namespace Facebook
 			Save();
 		}
 
-		/// <summary>Sends an app request with data (e.g. "key", "challengeHelp") to friends; returns its id.</summary>
-		public static string AppRequest(string message, IEnumerable<string> to, string data)
+		/// <summary>Sends an app request with data (e.g. "key", "challengeHelp") to friends.</summary>
+		public static void AppRequest(string message, IEnumerable<string> to, string data)
 		{
 			JsonArray sent = Session["sentRequests"].AsArray();
-			string id = "sent-" + (sent.Count + 1);
-			sent.Add(new JsonObject { ["id"] = id, ["to"] = new JsonArray(to.Select(t => (JsonNode)t).ToArray()), ["message"] = message, ["data"] = data });
+			sent.Add(new JsonObject { ["id"] = "sent-" + (sent.Count + 1), ["to"] = new JsonArray(to.Select(t => (JsonNode)t).ToArray()), ["message"] = message, ["data"] = data });
 			Save();
 			Console.WriteLine("facebook request " + data + " to " + string.Join(",", to));
-			return id;
 		}
 
 		/// <summary>Posts a story to the logged-in user's feed, through the share dialog or directly.</summary>

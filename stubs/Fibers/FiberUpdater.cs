@@ -13,7 +13,6 @@ internal class FiberUpdater : MonoBehaviour
 		if (!instance)
 		{
 			var go = new GameObject("_FiberUpdater");
-			DontDestroyOnLoad(go);
 			instance = go.AddComponent<FiberUpdater>();
 		}
 		if (!instance.fibers.Contains(fiber))

@@ -3,12 +3,11 @@ using System;
 
 namespace UnityEngine
 {
+	/// <summary>Headless: there is nothing to emit.</summary>
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
 	}
 
 	/// <summary>Screen pixels to world units: the screen centre is the world origin, one unit a pixel, z kept.</summary>

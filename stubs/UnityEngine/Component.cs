@@ -12,7 +12,13 @@ namespace UnityEngine
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return gameObject.GetComponentsInChildren<T>(); }
-		public void SendMessage(string methodName, object value = null) { gameObject.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value = null)
+		{
+			foreach (Component c in gameObject.components.ToArray())
+			{
+				Engine.Call(c, methodName, value);
+			}
+		}
 
 		internal void AwakeOnce()
 		{

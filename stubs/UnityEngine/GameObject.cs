@@ -7,7 +7,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
-		internal bool self = true, inScene, keepOnLoad;
+		internal bool self = true, inScene;
 
 		public GameObject(string name) : this(name, true)
 		{
@@ -95,14 +95,6 @@ namespace UnityEngine
 				c.AwakeOnce();
 			}
 			return c;
-		}
-
-		public void SendMessage(string methodName, object value = null)
-		{
-			foreach (Component c in components.ToArray())
-			{
-				Engine.Call(c, methodName, value);
-			}
 		}
 
 		internal void Register()

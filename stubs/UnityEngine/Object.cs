@@ -85,9 +85,9 @@ namespace UnityEngine
 			return result.ToArray();
 		}
 
+		// The stand-in has one scene and never loads another.
 		public static void DontDestroyOnLoad(Object target)
 		{
-			(target as GameObject ?? ((Component)target).gameObject).keepOnLoad = true;
 		}
 
 		static GameObject CloneTree(GameObject src, Dictionary<object, object> map)

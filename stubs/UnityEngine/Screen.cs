@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum ScreenOrientation
 	{
-		Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation
+		Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation
 	}
 
 	public static class SleepTimeout

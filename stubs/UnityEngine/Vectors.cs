@@ -54,7 +54,7 @@ namespace UnityEngine
 	{
 		public float x, y, z, w;
 
-		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
 		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
 
@@ -90,8 +90,8 @@ namespace UnityEngine
 
 	public struct Bounds
 	{
-		public Vector3 center { get; set; }
-		public Vector3 size { get; set; }
+		public Vector3 center { get; private set; }
+		public Vector3 size { get; private set; }
 
 		public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
 
@@ -109,9 +109,6 @@ namespace UnityEngine
 
 	public struct Rect
 	{
-		public float x { get; set; }
-		public float y { get; set; }
-		public float width { get; set; }
 		public float height { get; set; }
 	}
 }
