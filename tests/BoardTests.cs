@@ -9,11 +9,6 @@ public class BoardTests
 {
 	static GameBoard Board { get { return GameBoard.Instance; } }
 
-	static Hex Cell(int i)
-	{
-		return Board.GetComponentsInChildren<Hex>().First(h => h.name == i.ToString());
-	}
-
 	/// Column 0 from the bottom holds the red cells given; the other cells cycle green, blue, yellow.
 	static void Play(int redCells, int limit = 10, int goal = 100000, LimitType limitType = LimitType.Moves, Action<int, Level.CellInfo> edit = null)
 	{
@@ -32,13 +27,7 @@ public class BoardTests
 
 	static void Drag(params int[] cells)
 	{
-		Camera camera = Director.Views.GetCamera();
-		for (int i = 0; i < cells.Length; i++)
-		{
-			UICamera.currentTouch.pos = camera.WorldToScreenPoint(Cell(cells[i]).transform.position);
-			Board.SendMessage(i == 0 ? "OnPress" : "OnDrag", i == 0 ? (object)true : Vector2.one);
-		}
-		Board.SendMessage("OnPress", false);
+		TestGame.Drag(cells);
 		while (Board && Board.IsResolving)
 			TestGame.Run(0.1f);
 	}
@@ -58,13 +47,13 @@ public class BoardTests
 	public void ChainOfThreeClearsScoresAndUsesAMove()
 	{
 		Play(3);
-		Piece[] pieces = { Cell(0).piece, Cell(1).piece, Cell(2).piece };
+		Piece[] pieces = { TestGame.Cell(0).piece, TestGame.Cell(1).piece, TestGame.Cell(2).piece };
 		List<object> cleared = Cleared();
 		Drag(0, 1, 2);
 		Assert.Equal(pieces, cleared);
 		Assert.Equal(20 + 40 + 60, Director.Session.Points);
 		Assert.Equal(9, Director.Session.MovesLeft);
-		Assert.All(Enumerable.Range(0, 81), i => Assert.NotNull(Cell(i).piece));
+		Assert.All(Enumerable.Range(0, 81), i => Assert.NotNull(TestGame.Cell(i).piece));
 	}
 
 	[Fact]

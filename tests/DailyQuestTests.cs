@@ -73,14 +73,7 @@ public class DailyQuestTests
 		TestGame.Run(2);
 		Assert.Equal(LevelDatabaseUtilities.QUEST_LEVEL_ID_BASE + 2000, Director.Session.LevelId);
 
-		Camera camera = Director.Views.GetCamera();
-		GameBoard board = GameBoard.Instance;
-		for (int i = 0; i < 3; i++)
-		{
-			UICamera.currentTouch.pos = camera.WorldToScreenPoint(board.GetComponentsInChildren<Hex>().First(h => h.name == i.ToString()).transform.position);
-			board.SendMessage(i == 0 ? "OnPress" : "OnDrag", i == 0 ? (object)true : Vector2.one);
-		}
-		board.SendMessage("OnPress", false);
+		TestGame.Drag(0, 1, 2);
 		DailyQuestResultView result = null;
 		for (int i = 0; i < 300 && result == null; i++)
 		{

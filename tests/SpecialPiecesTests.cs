@@ -10,11 +10,6 @@ public class SpecialPiecesTests
 {
 	static GameBoard Board { get { return GameBoard.Instance; } }
 
-	static Hex Cell(int i)
-	{
-		return Board.GetComponentsInChildren<Hex>().First(h => h.name == i.ToString());
-	}
-
 	/// The cells in red are red larvae, the others cycle green, blue, yellow; pieces puts special pieces on cells.
 	static void Play(int[] red, Dictionary<int, PieceType> pieces = null, Action<int, Level.CellInfo> edit = null, Action<Level> setup = null)
 	{
@@ -36,13 +31,7 @@ public class SpecialPiecesTests
 
 	static void Drag(params int[] cells)
 	{
-		Camera camera = Director.Views.GetCamera();
-		for (int i = 0; i < cells.Length; i++)
-		{
-			UICamera.currentTouch.pos = camera.WorldToScreenPoint(Cell(cells[i]).transform.position);
-			Board.SendMessage(i == 0 ? "OnPress" : "OnDrag", i == 0 ? (object)true : Vector2.one);
-		}
-		Board.SendMessage("OnPress", false);
+		TestGame.Drag(cells);
 		Settle();
 	}
 
@@ -89,7 +78,7 @@ public class SpecialPiecesTests
 		WebSpider spider = Creature<WebSpider>();
 		List<Piece> cleared = Cleared();
 		Drag(29, 30, 31);
-		Assert.Same(Cell(58), spider.currentCell);
+		Assert.Same(TestGame.Cell(58), spider.currentCell);
 		Assert.Equal(WebSpider.SpiderState.Dizzy, spider.State);
 		Assert.Equal(1, Count(PieceType.Web));
 		Drag(55, 56, 57);
@@ -104,7 +93,7 @@ public class SpecialPiecesTests
 		Play(new[] { 0, 1, 2 }, new Dictionary<int, PieceType> { [40] = PieceType.Spider });
 		Drag(0, 1, 2);
 		Assert.Equal(2, Count(PieceType.Web));
-		Assert.Contains(Creature<WebSpider>().currentCell, Cell(40).GetActiveNeighboors());
+		Assert.Contains(Creature<WebSpider>().currentCell, TestGame.Cell(40).GetActiveNeighboors());
 	}
 
 	[Fact]
@@ -112,16 +101,16 @@ public class SpecialPiecesTests
 	{
 		Play(new[] { 29, 30, 31, 74, 75, 76 }, new Dictionary<int, PieceType> { [31] = PieceType.Slug }, (i, c) => c.trapped = i == 76);
 		Slug slug = Creature<Slug>();
-		Piece held = Cell(31).piece;
-		Assert.True(Cell(31).Trapped);
+		Piece held = TestGame.Cell(31).piece;
+		Assert.True(TestGame.Cell(31).Trapped);
 		List<Piece> cleared = Cleared();
 		Drag(29, 30, 31);
-		Assert.Same(Cell(76), slug.currentCell);
+		Assert.Same(TestGame.Cell(76), slug.currentCell);
 		Assert.DoesNotContain(held, cleared);
-		Assert.False(Cell(31).Trapped);
+		Assert.False(TestGame.Cell(31).Trapped);
 		Drag(74, 75, 76);
 		Assert.Contains(slug, cleared);
-		Assert.False(Cell(76).Trapped);
+		Assert.False(TestGame.Cell(76).Trapped);
 	}
 
 	[Fact]
@@ -130,8 +119,8 @@ public class SpecialPiecesTests
 		Play(new[] { 0, 1, 2 }, new Dictionary<int, PieceType> { [40] = PieceType.Slug });
 		Drag(0, 1, 2);
 		Hex goo = Creature<Slug>().currentCell;
-		Assert.Contains(goo, Cell(40).GetActiveNeighboors());
-		Assert.True(goo.Trapped && Cell(40).Trapped);
+		Assert.Contains(goo, TestGame.Cell(40).GetActiveNeighboors());
+		Assert.True(goo.Trapped && TestGame.Cell(40).Trapped);
 	}
 
 	[Fact]
@@ -141,13 +130,13 @@ public class SpecialPiecesTests
 		Golem golem = Creature<Golem>();
 		Drag(0, 1, 2);
 		Assert.Equal(Golem.CreatureState.Recovering, golem.State);
-		Assert.Same(Cell(40), golem.currentCell);
+		Assert.Same(TestGame.Cell(40), golem.currentCell);
 		Drag(72, 73, 74);
 		Assert.Equal(Golem.CreatureState.Active, golem.State);
-		Assert.NotSame(Cell(40), golem.currentCell);
+		Assert.NotSame(TestGame.Cell(40), golem.currentCell);
 		Assert.Equal(3, Count(PieceType.GroundCrack));
 		Drag(9, 10, 11);
-		Assert.NotEqual(PieceType.GroundCrack, Cell(13).piece.Type);
+		Assert.NotEqual(PieceType.GroundCrack, TestGame.Cell(13).piece.Type);
 		Assert.Equal(PieceType.GroundCrack, golem.currentCell.piece.Type);
 		List<Piece> cleared = Cleared();
 		Run(Board.DetonateBomberBee(golem.currentCell));
@@ -159,9 +148,9 @@ public class SpecialPiecesTests
 	{
 		Play(new[] { 0, 1, 2 }, edit: (i, c) => c.slimeAmount = i < 3 ? 1 + i / 2 : 0, setup: l => l.goalType = GoalType.RemoveHoney);
 		Drag(0, 1, 2);
-		Assert.Equal(new[] { 0, 0, 1 }, new[] { Cell(0).Slimed, Cell(1).Slimed, Cell(2).Slimed });
+		Assert.Equal(new[] { 0, 0, 1 }, new[] { TestGame.Cell(0).Slimed, TestGame.Cell(1).Slimed, TestGame.Cell(2).Slimed });
 		Assert.False(Director.Session.HasReachedGoal);
-		Run(Board.DetonateBomberBee(Cell(2)));
+		Run(Board.DetonateBomberBee(TestGame.Cell(2)));
 		Assert.True(Director.Session.HasReachedGoal);
 	}
 
@@ -170,8 +159,8 @@ public class SpecialPiecesTests
 	{
 		Play(new[] { 0, 1, 2 }, new Dictionary<int, PieceType> { [3] = PieceType.Jar }, (i, c) => c.noJarCollect = i == 18,
 			l => { l.goalType = GoalType.CollectJars; l.goalAmount = 2; });
-		Assert.True(Cell(0).arrow.activeSelf);
-		Assert.False(Cell(18).arrow.activeSelf);
+		Assert.True(TestGame.Cell(0).arrow.activeSelf);
+		Assert.False(TestGame.Cell(18).arrow.activeSelf);
 		Drag(0, 1, 2);
 		Assert.Equal(120 + 500, Director.Session.Points);
 		Assert.Equal(1, Count(PieceType.Jar));
@@ -183,7 +172,7 @@ public class SpecialPiecesTests
 	{
 		Play(new[] { 0, 1, 2, 29, 30, 31 }, new Dictionary<int, PieceType> { [2] = PieceType.BombExtraMove, [31] = PieceType.TimeBomb, [40] = PieceType.TimeBomb },
 			setup: l => { l.bombTime = 2; l.spawnTimeBombs = true; l.bombSpawnProbabilityPct = 100; l.maxBombsOnBoard = 3; });
-		var bomb = (TimeBomb)Cell(31).piece;
+		var bomb = (TimeBomb)TestGame.Cell(31).piece;
 		List<Piece> cleared = Cleared();
 		Drag(0, 1, 2);
 		Assert.Equal(10, Director.Session.MovesLeft);
@@ -198,11 +187,11 @@ public class SpecialPiecesTests
 	public void ARockTakesTwoHits()
 	{
 		Play(new[] { 29, 30, 31, 47, 48, 49 }, new Dictionary<int, PieceType> { [40] = PieceType.Rock });
-		var rock = (Rock)Cell(40).piece;
+		var rock = (Rock)TestGame.Cell(40).piece;
 		List<Piece> cleared = Cleared();
 		Drag(29, 30, 31);
 		Assert.Equal("Rock1", rock.GetComponent<UISprite>().SpriteName);
-		Assert.Same(rock, Cell(40).piece);
+		Assert.Same(rock, TestGame.Cell(40).piece);
 		Drag(47, 48, 49);
 		Assert.Contains(rock, cleared);
 	}
@@ -213,15 +202,15 @@ public class SpecialPiecesTests
 		Play(new[] { 29, 30, 31 }, new Dictionary<int, PieceType> { [40] = PieceType.Factory },
 			(i, c) => { c.spawnList = new List<PieceType> { PieceType.Rock }; c.spawnProbabilities = new List<float> { 1f }; });
 		Drag(29, 30, 31);
-		Assert.Equal(1, ((Rock)Cell(30).piece).HitsLeft);
-		Assert.Equal(PieceType.Factory, Cell(40).piece.Type);
+		Assert.Equal(1, ((Rock)TestGame.Cell(30).piece).HitsLeft);
+		Assert.Equal(PieceType.Factory, TestGame.Cell(40).piece.Type);
 	}
 
 	[Fact]
 	public void AFrozenBabeeIsFreedWhenSplashHasFilledIt()
 	{
 		Play(new[] { 29, 30, 31, 47, 48, 49 }, new Dictionary<int, PieceType> { [40] = PieceType.FrozenBabee }, (i, c) => { c.fillAmount = 3; c.startFill = 1; });
-		var babee = (FillSpot)Cell(40).piece;
+		var babee = (FillSpot)TestGame.Cell(40).piece;
 		List<Piece> cleared = Cleared();
 		Drag(29, 30, 31);
 		Assert.Equal(1, babee.TurnsLeft);
@@ -241,33 +230,33 @@ public class SpecialPiecesTests
 				c.direction = (Direction)((Array.IndexOf(ring, i) + 2) % 6);
 			}
 		});
-		Piece[] before = ring.Select(i => Cell(i).piece).ToArray();
+		Piece[] before = ring.Select(i => TestGame.Cell(i).piece).ToArray();
 		Golem golem = Creature<Golem>();
 		Drag(0, 1, 2);
-		Assert.Equal(before, ring.Select((i, k) => Cell(ring[(k + 1) % 6]).piece));
-		Assert.Same(Cell(49), golem.currentCell);
+		Assert.Equal(before, ring.Select((i, k) => TestGame.Cell(ring[(k + 1) % 6]).piece));
+		Assert.Same(TestGame.Cell(49), golem.currentCell);
 	}
 
 	[Fact]
 	public void AFlowerGoesWithAnyColourAndTakesTheNextColourAfterAMove()
 	{
 		Play(new[] { 0, 1 }, new Dictionary<int, PieceType> { [2] = PieceType.Flower, [40] = PieceType.Flower });
-		Piece flower = Cell(2).piece;
+		Piece flower = TestGame.Cell(2).piece;
 		List<Piece> cleared = Cleared();
 		Drag(0, 1, 2);
 		Assert.Contains(flower, cleared);
-		Assert.Equal(PieceColor.Yellow, Cell(40).piece.PieceColor);
+		Assert.Equal(PieceColor.Yellow, TestGame.Cell(40).piece.PieceColor);
 	}
 
 	[Fact]
 	public void AWarBeeHitsItsNeighboursAndAQueenBeeChainsInTwosAndFiresAllLines()
 	{
 		Play(new[] { 0, 59, 60, 61 }, new Dictionary<int, PieceType> { [60] = PieceType.WarBee, [1] = PieceType.QueenBee });
-		Piece[] around = Cell(61).GetActiveNeighboors().Select(h => h.piece).ToArray();
+		Piece[] around = TestGame.Cell(61).GetActiveNeighboors().Select(h => h.piece).ToArray();
 		List<Piece> cleared = Cleared();
 		Drag(59, 60, 61);
 		Assert.All(around, p => Assert.Contains(p, cleared));
-		Piece[] lines = { Cell(8).piece, Cell(9).piece, Cell(77).piece };
+		Piece[] lines = { TestGame.Cell(8).piece, TestGame.Cell(9).piece, TestGame.Cell(77).piece };
 		Drag(0, 1);
 		Assert.All(lines, p => Assert.Contains(p, cleared));
 	}
@@ -294,14 +283,14 @@ public class SpecialPiecesTests
 		var step = new TutorialStep { activeCells = { 0, 1, 2, 3, 4, 5 }, fingerStartIndex = 0, spawnBeeAtIndex = 8, message = "Make a bee" };
 		Play(new[] { 0, 1, 2, 3, 4, 5 }, setup: l => l.tutorialSteps.Add(step));
 		UILabel message = TestGame.View<GameView>().tutorialLabel;
-		Piece beeTarget = Cell(8).piece;
-		Assert.True(message.gameObject.activeSelf && message.text == "Make a bee" && Cell(40).Masked);
+		Piece beeTarget = TestGame.Cell(8).piece;
+		Assert.True(message.gameObject.activeSelf && message.text == "Make a bee" && TestGame.Cell(40).Masked);
 		Drag(0, 1, 2);
 		Assert.Equal(10, Director.Session.MovesLeft);
 		Drag(0, 1, 2, 3, 4, 5);
-		Assert.False(message.gameObject.activeSelf || Cell(40).Masked);
-		Assert.Equal(PieceType.PowerBee, Cell(2).piece.Type);
-		Assert.Equal(Direction.UpRight, Cell(2).piece.direction);
+		Assert.False(message.gameObject.activeSelf || TestGame.Cell(40).Masked);
+		Assert.Equal(PieceType.PowerBee, TestGame.Cell(2).piece.Type);
+		Assert.Equal(Direction.UpRight, TestGame.Cell(2).piece.direction);
 		Assert.False(beeTarget.gameObject.activeSelf);
 	}
 
@@ -325,7 +314,7 @@ public class SpecialPiecesTests
 		use("PowerBee");
 		Assert.Equal(3, Count(PieceType.PowerBee));
 		Assert.False(shown("PowerBee"));
-		PieceColor painted = Cell(0).piece.PieceColor;
+		PieceColor painted = TestGame.Cell(0).piece.PieceColor;
 		use("PainterBee");
 		Assert.DoesNotContain(Board.GetCellsWithPieceType(PieceType.Normal), c => c.piece.PieceColor == painted);
 		use("RotatorBee");
@@ -336,9 +325,9 @@ public class SpecialPiecesTests
 		use("QueenBee");
 		Assert.Equal(1, Count(PieceType.QueenBee));
 		List<Piece> cleared = Cleared();
-		Piece target = Cell(44).piece;
+		Piece target = TestGame.Cell(44).piece;
 		TestGame.Click(view, "BoosterClicked", "BomberBee");
-		Input.mousePosition = Director.Views.GetCamera().WorldToScreenPoint(Cell(44).transform.position);
+		Input.mousePosition = Director.Views.GetCamera().WorldToScreenPoint(TestGame.Cell(44).transform.position);
 		Input.PressMouseButton(0);
 		TestGame.Run(5);
 		Assert.Contains(target, cleared);
