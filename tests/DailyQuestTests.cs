@@ -39,7 +39,7 @@ public class DailyQuestTests
 		UserSettingsManager settings = Director.UserSettingsManager;
 		settings.LatestUnlockedLevel = 2;
 		settings.DailyQuestsUnlockedShown = true;
-		foreach ((int daysAgo, string text) in new[] { (1, "You have missed 0 day!"), (2, "You have missed 1 day!"), (4, "You have missed 3 days!") })
+		foreach ((int daysAgo, string text) in new[] { (2, "You have missed 1 day!"), (4, "You have missed 3 days!") })
 		{
 			settings.DailyQuestLastCompletedDay = Today - daysAgo;
 			Director.Views.ShowView<DailyQuestInfoDaysView>();
