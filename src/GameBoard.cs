@@ -841,7 +841,7 @@ public partial class GameBoard : MonoBehaviour
 	
 	void OnDrag(Vector2 delta) {
 
-		if (IsResolving || Director.Session.State != GameSession.SessionState.Playing) {
+		if (IsResolving || Director.Session.IsBoosterActive || Director.Session.State != GameSession.SessionState.Playing) {
 			return;
 		}
 

@@ -40,6 +40,11 @@ public class GameSession
 	/// </summary>
 	public int PresentsToDrop { get; set; }
 
+	/// <summary>
+	/// Set while a booster's effect runs (GameView); the board takes no drags then, as during its own resolve.
+	/// </summary>
+	public bool IsBoosterActive { get; set; }
+
 	public bool HasReachedGoal
 	{
 		get
@@ -72,6 +77,7 @@ public class GameSession
 		honeyCellsCleared = 0;
 		jarDroppedThisTurn = false;
 		PresentsToDrop = 0;
+		IsBoosterActive = false;
 	}
 
 	public void SetState(SessionState s)

@@ -129,6 +129,7 @@ public class GameView : UIView
 	/// </summary>
 	IEnumerator UseBoosterCr(Booster booster)
 	{
+		Director.Session.IsBoosterActive = true;
 		Action<bool> used = wasUsed =>
 		{
 			if (wasUsed)
@@ -162,6 +163,7 @@ public class GameView : UIView
 				}
 				break;
 		}
+		Director.Session.IsBoosterActive = false;
 	}
 
 	IEnumerator BoosterEffect(Hex cell)

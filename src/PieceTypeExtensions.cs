@@ -11,7 +11,6 @@ public static class PieceTypeExtensions
 			case PieceType.Present:
 			case PieceType.FrozenBabee:
 			case PieceType.WarBee:
-			case PieceType.QueenBee:
 			case PieceType.Flower:
 				return true;
 			default:

@@ -89,6 +89,45 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void AQueenBeeStartsATwoCellChainWithALarvaOfAnotherColour()
+	{
+		Play(0, edit: (i, cell) =>
+		{
+			if (i == 1)
+			{
+				cell.PieceType = PieceType.QueenBee;
+				cell.PieceColor = PieceColor.Red;
+			}
+		});
+		Piece[] pieces = { TestGame.Cell(1).piece, TestGame.Cell(2).piece };
+		Assert.NotEqual(pieces[0].PieceColor, pieces[1].PieceColor);
+		List<object> cleared = Cleared();
+		Drag(1, 2);
+		Assert.All(pieces, p => Assert.Contains(p, cleared));
+		Assert.Equal(9, Director.Session.MovesLeft);
+	}
+
+	[Fact]
+	public void ADragWhileABoostersEffectRunsIsIgnoredAndTheBoardPlaysOnAfterwards()
+	{
+		Play(3);
+		TestGame.Click(TestGame.View<GameView>(), "BoosterClicked", "BomberBee");
+		Input.mousePosition = Director.Views.GetCamera().WorldToScreenPoint(TestGame.Cell(44).transform.position);
+		Input.PressMouseButton(0);
+		TestGame.Run(0.1f);
+		Piece[] pieces = { TestGame.Cell(0).piece, TestGame.Cell(1).piece, TestGame.Cell(2).piece };
+		List<object> cleared = Cleared();
+		TestGame.Drag(0, 1, 2);
+		TestGame.Run(5);
+		Assert.All(pieces, p => Assert.DoesNotContain(p, cleared));
+		Assert.Equal(10, Director.Session.MovesLeft);
+
+		Drag(0, 1, 2);
+		Assert.All(pieces, p => Assert.Contains(p, cleared));
+		Assert.Equal(9, Director.Session.MovesLeft);
+	}
+
+	[Fact]
 	public void NoPossibleChainLeftFailsTheLevel()
 	{
 		Play(3, edit: (i, cell) =>
