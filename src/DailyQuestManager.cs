@@ -55,14 +55,14 @@ public class DailyQuestManager : IMapViewPopup
 	}
 
 	/// <summary>
-	/// The unlocked notice the first time, the missed days after that; either marks the days up to today as reported.
+	/// The unlocked notice the first time, the missed days after that; either marks the days up to yesterday as reported.
 	/// </summary>
 	public IEnumerator TryShowPopupMessage()
 	{
 		UserSettingsManager settings = Director.UserSettingsManager;
 		UIViewManager.UIViewState view = settings.DailyQuestsUnlockedShown ? Director.Views.ShowView<DailyQuestInfoDaysView>() : Director.Views.ShowView<DailyQuestUnlockedView>();
 		settings.DailyQuestsUnlockedShown = true;
-		settings.DailyQuestLastReportedDay = Today;
+		settings.DailyQuestLastReportedDay = Today - 1;
 		settings.Save();
 		yield return view.WaitForClose();
 		ShowedPopUp = true;

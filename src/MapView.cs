@@ -77,8 +77,25 @@ public class MapView : UIView
 		}
 	}
 
+	/// <summary>
+	/// Without lives no level starts; the player is told to wait for them.
+	/// </summary>
+	private bool HasLives()
+	{
+		if (Director.UserSettingsManager.Lives > 0)
+		{
+			return true;
+		}
+		Director.Views.ShowView<NoMoreLivesView>();
+		return false;
+	}
+
 	private void DotClicked(UIEvent e)
 	{
+		if (!HasLives())
+		{
+			return;
+		}
 		int levelId = int.Parse(e.sender.name.Substring(3)) - 1;
 		Director.Sounds.buttonTap.Play();
 		GameFlow.GameFlowData gameFlowData = new GameFlow.GameFlowData();
@@ -106,7 +123,7 @@ public class MapView : UIView
 
 	private void DailyQuestButtonClicked(UIEvent e)
 	{
-		if (!Director.DailyQuestManager.IsTodaysQuestAvailable)
+		if (!Director.DailyQuestManager.IsTodaysQuestAvailable || !HasLives())
 		{
 			return;
 		}

@@ -74,9 +74,13 @@ public class UIViewManager
 		return views.FindLast(s => s.view is T)?.view as T;
 	}
 
+	/// <summary>
+	/// The escape key goes to the topmost view; the challenge map's buttons bar passes it to the map below.
+	/// </summary>
 	public bool IsEscapeKeyDownAndAvailable(int layer)
 	{
-		return Input.GetKeyDown(KeyCode.Escape) && views.Count > 0 && views[views.Count - 1].view.gameObject.layer == layer;
+		UIViewState top = views.FindLast(s => !(s.view is ChallengeMapViewButtons));
+		return Input.GetKeyDown(KeyCode.Escape) && top != null && top.view.gameObject.layer == layer;
 	}
 
 	public Camera GetCamera()

@@ -19,6 +19,8 @@ public class UserSettingsManager
 	private string cloudSettings;
 	private bool loading;
 	private JukeboxDatabase.PersistableState jukeboxDatabaseState = new JukeboxDatabase.PersistableState();
+	private int lives = LivesManager.START_LIVES;
+	private long livesRefillStartedAt;
 
 	public UserSettingsManager(CloudClient cloudClient)
 	{
@@ -31,8 +33,20 @@ public class UserSettingsManager
 
 	public event Action<UserSettingsManager> SettingsSynced;
 
+	/// <summary>Brought up to date by LivesManager each time it is read or changed.</summary>
 	[JsonSerializable("lives")]
-	public int Lives { get; set; } = 5;
+	public int Lives
+	{
+		get { RefillLives(); return lives; }
+		set { RefillLives(); lives = value; }
+	}
+	/// <summary>UTC ticks from which LivesManager counts the next life.</summary>
+	[JsonSerializable("livesRefillStartedAt")]
+	public long LivesRefillStartedAt
+	{
+		get { return livesRefillStartedAt; }
+		set { livesRefillStartedAt = value; }
+	}
 	[JsonSerializable("coins")]
 	public int Coins { get; set; }
 	[JsonSerializable("coinsLeftToShow")]
@@ -140,6 +154,12 @@ public class UserSettingsManager
 				highest = Mathf.Max(highest, index);
 		}
 		return highest;
+	}
+
+	private void RefillLives()
+	{
+		if (!loading && Director.LivesManager != null)
+			lives = Director.LivesManager.RefillLives(lives, ref livesRefillStartedAt);
 	}
 
 	private void LoadFrom(string json)

@@ -178,6 +178,29 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void WithoutLivesTheMapStartsNoLevelUntilLivesComeBackOverTime()
+	{
+		TestGame.Boot();
+		UserSettingsManager settings = Director.UserSettingsManager;
+		settings.Lives = 0;
+		Director.Views.FadeAndSwitchView<MapView>();
+		TestGame.Run(1);
+		TestGame.Click(TestGame.View<MapView>(), "DotClicked", "Dot1");
+		TestGame.Run(1);
+		Assert.Null(TestGame.View<GameView>());
+		TestGame.Click(TestGame.View<NoMoreLivesView>(), "OkClicked");
+
+		// A life comes back every 30 minutes.
+		settings.LivesRefillStartedAt = DateTime.UtcNow.AddMinutes(-61).Ticks;
+		Assert.Equal(new[] { 2, 2 }, new[] { settings.Lives, settings.Lives });
+		settings.LivesRefillStartedAt = DateTime.UtcNow.AddHours(-5).Ticks;
+		Assert.Equal(LivesManager.START_LIVES, settings.Lives);
+		TestGame.Click(TestGame.View<MapView>(), "DotClicked", "Dot1");
+		TestGame.Run(1);
+		Assert.NotNull(TestGame.View<GameView>());
+	}
+
+	[Fact]
 	public void TimerLevelFailsWhenTheTimeRunsOut()
 	{
 		Play(3, limit: 3, limitType: LimitType.Seconds);

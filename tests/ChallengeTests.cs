@@ -86,6 +86,19 @@ public class ChallengeTests
 	}
 
 	[Fact]
+	public void TheBackKeyOnTheChallengeMapUnderItsButtonsBarReturnsToTheMap()
+	{
+		BootLoggedInBehindTheCheck();
+		Director.ChallengeManager.SetPersistedHasChallengeBeenAccessed(true);
+		OpenMap();
+		Assert.NotNull(TestGame.View<ChallengeMapViewButtons>());
+		Input.PressKey(KeyCode.Escape);
+		TestGame.Run(1);
+		Assert.NotNull(TestGame.View<MapView>());
+		Assert.Null(TestGame.View<ChallengeMapView>());
+	}
+
+	[Fact]
 	public void GateOpensTheChestWhichIsClaimedOnlyWithEnoughHelpingFriends()
 	{
 		BootLoggedInBehindTheCheck();

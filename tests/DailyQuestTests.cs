@@ -54,6 +54,12 @@ public class DailyQuestTests
 		Assert.Equal(0, Director.DailyQuestManager.GetNewNumberOfUnavailableQuests());
 		OpenMap();
 		Assert.Null(TestGame.View<DailyQuestInfoDaysView>());
+
+		// Three days on with no quest: the day the notice was shown is missed too.
+		settings.DailyQuestLastCompletedDay -= 3;
+		settings.DailyQuestLastReportedDay -= 3;
+		OpenMap();
+		Assert.Equal("3", TestGame.View<DailyQuestInfoDaysView>().daysNumber.text);
 	}
 
 	[Fact]
