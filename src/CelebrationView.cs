@@ -289,9 +289,9 @@ public class CelebrationView : UIView
 		
 		if(showAsStacks)
 		{
-			// Centres on the full dictionary count, including Coins, even though Coins is skipped
-			// below. With 3 entries the offset is 15.
-			float shiftValue = (itemsBetween * (this.rewards.Count - 1)) * 0.5f; //to center them
+			// Centres on the entries shown, so Coins, which is skipped below, is not counted. With
+			// 3 shown entries the offset is 15.
+			float shiftValue = (itemsBetween * (this.rewards.Count - (this.rewards.ContainsKey("Coins") ? 2 : 1))) * 0.5f; //to center them
 			foreach(var reward in this.rewards)
 			{
 				if(reward.Key == "Coins")
@@ -330,9 +330,10 @@ public class CelebrationView : UIView
 			int totalRewards = 0;
 			
 			foreach(var reward in this.rewards)
-				totalRewards += reward.Value;
+				if(GetIconicPrefab(Director.CelebrationManager.GetNameFromReward(reward.Key)) != null)
+					totalRewards += reward.Value;
 	
-			// The offset here counts units, not types. For example, with 4 units it is 15 * 3 *
+			// The offset here counts shown units, not types. For example, with 4 units it is 15 * 3 *
 			// 0.5 = 22.5, and the items run from +22.5 to -22.5.
 			float shiftValue = (itemsBetween * (totalRewards - 1)) * 0.5f; //to center them
 			foreach(var reward in this.rewards)
@@ -417,7 +418,7 @@ public class CelebrationView : UIView
 	
 	private IEnumerator SlidePanelOutOfView()
 	{
-		yield return FiberAnimation.MoveLocalTransform(panel, panel.position, panel.position + Vector3.up * -1000.0f, Director.CurvesDatabase.viewSlideOut, 0.5f);
+		yield return FiberAnimation.MoveLocalTransform(panel, panel.localPosition, panel.localPosition + Vector3.up * -1000.0f, Director.CurvesDatabase.viewSlideOut, 0.5f);
 		this.panel.gameObject.SetActive(false);
 	}
 	

@@ -94,7 +94,7 @@ public class ChallengeChestView : UIView
 			this.flowLayout.padding = new Vector2(padding, 0.0f); //5 de minim
 			// The width is reward width plus 10 for each reward plus padding between them. For
 			// example, 3 rewards of 60 with padding 13.3 give 180 + 30 + 26.7 = 236.7.
-			this.rewardBubble.Size = new Vector2(rewardBubble.GetElementSize().x, rewardPrefab.GetElementSize().x * this.numberOfRewards + 10 * this.numberOfRewards + (flowLayout.padding.x * (this.numberOfRewards - 1)));
+			this.rewardBubble.Size = new Vector2(rewardPrefab.GetElementSize().x * this.numberOfRewards + 10 * this.numberOfRewards + (flowLayout.padding.x * (this.numberOfRewards - 1)), rewardBubble.GetElementSize().y);
 			this.flowLayout.GetElement().Size = new Vector2(rewardPrefab.GetElementSize().x * this.numberOfRewards + 10 * this.numberOfRewards + (flowLayout.padding.x * (this.numberOfRewards - 1)), this.flowLayout.GetElementSize().y);
 			int i = 0;
 

@@ -1068,6 +1068,8 @@ public partial class GameBoard : MonoBehaviour
 
 	public IEnumerator ActivateQueenBee(Func<Hex, IEnumerator> callback) {
 		var cell = FindRandomCellWithUntrappedLarva();
+		if (cell == null)
+			yield break;
 		yield return callback(cell);
 		// Replaces the larva with a queen bee after the callback's effect.
 		DespawnPiece(cell.piece);

@@ -374,6 +374,8 @@ public class JukeboxView : UIView
                 downloadStatusBar.gameObject.SetActive(true);
                 yield return AnimateStatusBarIn(downloadStatusBar.gameObject);
 
+                Invoke("SetWaitedMinTimeForDownload", minWaitTimeForDownload);
+
                 // Loops until HasSoundBundleLoaded turns true, with no timeout.
                 while (!Director.JukeboxSongs.HasSoundBundleLoaded)
                 {

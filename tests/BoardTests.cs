@@ -128,6 +128,17 @@ public class BoardTests
 	}
 
 	[Fact]
+	public void TheQueenBoosterOnABoardWithoutALarvaDoesNothingAndTheBoardPlaysOn()
+	{
+		Play(0, edit: (i, cell) => cell.PieceType = PieceType.PowerBee);
+		TestGame.Click(TestGame.View<GameView>(), "BoosterClicked", "QueenBee");
+		TestGame.Run(1);
+		Assert.Empty(Board.GetCellsWithPieceType(PieceType.QueenBee));
+		Drag(0, 9, 18);
+		Assert.Equal(9, Director.Session.MovesLeft);
+	}
+
+	[Fact]
 	public void NoPossibleChainLeftFailsTheLevel()
 	{
 		Play(3, edit: (i, cell) =>

@@ -105,8 +105,10 @@ public class ChallengeTests
 		ChallengeMapView map = OpenMap();
 		TestGame.Click(map, "DotClicked", "Chest1");
 		TestGame.Run(1);
-		Assert.True(TestGame.View<ChallengeChestView>().pivotLocked.activeSelf);
-		TestGame.Click(TestGame.View<ChallengeChestView>(), "Dismiss");
+		ChallengeChestView locked = TestGame.View<ChallengeChestView>();
+		Assert.True(locked.pivotLocked.activeSelf);
+		Assert.Equal(new Vector2(locked.flowLayout.GetElementSize().x, 100), locked.rewardBubble.Size);
+		TestGame.Click(locked, "Dismiss");
 
 		Complete(0, 1, 2, 3);
 		TestGame.Click(map, "DotClicked", "Chest1");

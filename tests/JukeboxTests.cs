@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -40,6 +41,22 @@ public class JukeboxTests
 		Assert.Null(TestGame.View<CelebrationView>());
 		Assert.NotNull(TestGame.View<JukeboxView>());
 		Assert.Equal("Honey Drip", TestGame.View<JukeboxView>().activeTrackSong.text);
+	}
+
+	[Fact]
+	public void ASongChosenBeforeTheSoundBundleHasLoadedPlaysOnceItHas()
+	{
+		TestGame.Boot();
+		Stars(0, 3);
+		Stars(1, 3);
+		Director.JukeboxManager.CheckForNewUnlocks();
+		TestGame.Click(OpenJukeboxList(), "SongClicked", "song1");
+		TestGame.Run(0.5f);
+		JukeboxView jukebox = TestGame.View<JukeboxView>();
+		Assert.True(jukebox.downloadStatusBar.gameObject.activeSelf);
+		Assert.False(jukebox.babees.AnySinging());
+		TestGame.Run(3);
+		Assert.True(jukebox.babees.AnySinging());
 	}
 
 	[Fact]
@@ -123,6 +140,7 @@ public class JukeboxTests
 		UIViewManager.UIViewState celebration = Director.Views.ShowView<CelebrationView>(new Dictionary<string, int> { { "PowerBee", 2 }, { "GoldTicket", 1 }, { "Coins", 50 } }, (int)RewardType.ChallengeChestOpened);
 		CurrencyOverlay overlay = Object.FindObjectsOfType<CurrencyOverlay>()[0];
 		Assert.Equal("0", overlay.coinsLabel.text);
+		Assert.All(TestGame.View<CelebrationView>().objPivot.Cast<Transform>(), t => Assert.InRange(t.localPosition.x, -15f, 15f));
 		TestGame.Click(TestGame.View<CelebrationView>(), "OkClicked");
 		TestGame.Run(5);
 		Assert.Equal(1, celebration.ClosingResult);
