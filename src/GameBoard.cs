@@ -999,7 +999,7 @@ public partial class GameBoard : MonoBehaviour
 
 	Direction GetDirectionTowardsMiddle(Hex cell) {
 		if (UnityEngine.Random.value > 0.4f) {
-			Vector2 vec = cell.transform.localPosition;
+			Vector2 vec = -cell.transform.localPosition;
 			return DirectionExtension.ApproximateFromDirVector(vec);
 		} else {
 			return Direction.Up;
@@ -2413,7 +2413,7 @@ public partial class GameBoard : MonoBehaviour
 
 	/// <summary>
 	/// Returns null when no untrapped Normal piece is available, assuming Lottery gives null when
-	/// empty. ActivateQueenBee does not check for that.
+	/// empty.
 	/// </summary>
 	Hex FindRandomCellWithUntrappedLarva(List<Piece> ignoreList = null) {
 		Lottery<Hex> lottery = new Lottery<Hex>();
