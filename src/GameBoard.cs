@@ -457,7 +457,7 @@ public partial class GameBoard : MonoBehaviour
 		
 		if (Director.Session.Level.SecondsAvailable > 0 &&
 		    Director.Session.State == GameSession.SessionState.Playing &&
-		    resolveFiber.IsTerminated &&
+		    resolveFiber.IsTerminated && (!Director.Session.IsBoosterActive || IsSelectingCellToBomb) &&
 		    Director.Session.SecondsLeft <= 0) {
 			Director.GameEvents.Emit(GameEventType.LevelFailed);
 			Director.Session.SetState(GameSession.SessionState.NoMoreTime);
@@ -681,7 +681,7 @@ public partial class GameBoard : MonoBehaviour
 	
 	void OnPress(bool pressed) {
 
-		if (IsResolving) {
+		if (IsResolving || Director.Session.IsBoosterActive) {
 			return;
 		}
 
@@ -2608,7 +2608,8 @@ public partial class GameBoard : MonoBehaviour
 					}
 					else {
 						newPiece = SpawnPiece(PieceType.Normal, PieceColor.Unknown);
-						newLogsSpawned.Add(newPiece);
+						if (newPiece.Type == PieceType.Normal)
+							newLogsSpawned.Add(newPiece);
 					}
 					
 					topCell.piece = newPiece;
@@ -2629,7 +2630,7 @@ public partial class GameBoard : MonoBehaviour
 				return cell.dontSpawnBombs;
 			});
 			
-			// Each refilled piece uses up one spawn attempt, which succeeds with the level's
+			// Each refilled larva uses up one spawn attempt, which succeeds with the level's
 			// percentage. For example, 25 gives a 0.25 chance. Bombs also respect maxBombsOnBoard.
 			// A converted piece keeps its travel route, so the bomb falls like the piece it
 			// replaced.

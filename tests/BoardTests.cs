@@ -114,12 +114,13 @@ public class BoardTests
 		TestGame.Click(TestGame.View<GameView>(), "BoosterClicked", "BomberBee");
 		Input.mousePosition = Director.Views.GetCamera().WorldToScreenPoint(TestGame.Cell(44).transform.position);
 		Input.PressMouseButton(0);
-		TestGame.Run(0.1f);
+		TestGame.Run(0.25f);
 		Piece[] pieces = { TestGame.Cell(0).piece, TestGame.Cell(1).piece, TestGame.Cell(2).piece };
 		List<object> cleared = Cleared();
 		TestGame.Drag(0, 1, 2);
 		TestGame.Run(5);
 		Assert.All(pieces, p => Assert.DoesNotContain(p, cleared));
+		Assert.Equal(6 * 20, Director.Session.Points);
 		Assert.Equal(10, Director.Session.MovesLeft);
 
 		Drag(0, 1, 2);
@@ -212,12 +213,21 @@ public class BoardTests
 	}
 
 	[Fact]
-	public void TimerLevelFailsWhenTheTimeRunsOut()
+	public void TimerLevelFailsWhenTheTimeRunsOutButNotWhenABomberReachesTheGoalInTheLastSecond()
 	{
 		Play(3, limit: 3, limitType: LimitType.Seconds);
 		Assert.Null(TestGame.View<LevelFailedView>());
 		TestGame.Run(1.5f);
 		Assert.Same(GameSession.SessionState.NoMoreTime, Director.Session.State);
 		Assert.NotNull(TestGame.View<LevelFailedView>());
+
+		Play(3, limit: 3, goal: 100, limitType: LimitType.Seconds);
+		TestGame.Run(0.5f);
+		TestGame.Click(TestGame.View<GameView>(), "BoosterClicked", "BomberBee");
+		Input.mousePosition = Director.Views.GetCamera().WorldToScreenPoint(TestGame.Cell(44).transform.position);
+		Input.PressMouseButton(0);
+		TestGame.Run(6);
+		Assert.Null(TestGame.View<LevelFailedView>());
+		Assert.Equal(LivesManager.START_LIVES, Director.UserSettingsManager.Lives);
 	}
 }

@@ -272,9 +272,14 @@ public class SpecialPiecesTests
 		Assert.True(Director.UserSettingsManager.HasSeenPresentsExplanation);
 		Drag(9, 0, 1, 2, 3, 4, 5, 6, 7, 8);
 		Assert.Equal(1, Director.Session.PresentsToDrop);
+		Level level = Director.Session.Level;
+		level.spawnTimeBombs = true;
+		level.bombSpawnProbabilityPct = 100;
+		level.maxBombsOnBoard = 3;
 		Drag(40, 41, 42);
 		Assert.Equal(0, Director.Session.PresentsToDrop);
 		Assert.Equal(1, Count(PieceType.Present));
+		Assert.Equal(2, Count(PieceType.TimeBomb));
 	}
 
 	[Fact]
