@@ -82,8 +82,8 @@ public partial class GameBoard : MonoBehaviour
 	}
 	TurnState				turnState = new TurnState();
 
-	int numX = 9;
-	int numY = 9;
+	int numX = Level.NUM_CELLS_X;
+	int numY = Level.NUM_CELLS_Y;
 
 	float CELL_SIZE = 112.0f;
 
@@ -263,18 +263,18 @@ public partial class GameBoard : MonoBehaviour
 				continue;
 			}
 
-			Piece web = null;
+			Piece piece = null;
 			if (level.cells[i].PieceType == PieceType.Spider) {
-				web = SpawnPieceAt(boardCells[i], PieceType.Web, PieceColor.Red, Direction.Up, false, false);
+				piece = SpawnPieceAt(boardCells[i], PieceType.Web, PieceColor.Red, Direction.Up, false, false);
 				// Creatures sit on top of their own cell piece, such as a web or lava pool, and do
 				// not occupy the cell's piece slot.
-				var spider = (SpawnPieceAt(web.transform.localPosition + Vector3.back * 5.0f, PieceType.Spider, PieceColor.Red, Direction.Up, false, false)).GetComponent<WebSpider>();
+				var spider = (SpawnPieceAt(piece.transform.localPosition + Vector3.back * 5.0f, PieceType.Spider, PieceColor.Red, Direction.Up, false, false)).GetComponent<WebSpider>();
 				spider.currentCell = boardCells[i];
 			}
 			else if (level.cells[i].PieceType == PieceType.Slug)
 			{
-				web = SpawnPieceAt(boardCells[i], PieceType.Normal, level.cells[i].PieceColor, level.cells[i].direction, true, false);
-				var slug = SpawnPieceAt(web.transform.localPosition + Vector3.back * 5.0f, PieceType.Slug, PieceColor.Red, Direction.Up, false, false).GetComponent<Slug>();
+				piece = SpawnPieceAt(boardCells[i], PieceType.Normal, level.cells[i].PieceColor, level.cells[i].direction, true, false);
+				var slug = SpawnPieceAt(piece.transform.localPosition + Vector3.back * 5.0f, PieceType.Slug, PieceColor.Red, Direction.Up, false, false).GetComponent<Slug>();
 
 				// A slug's cell starts trapped.
 				boardCells[i].Trapped = true;
@@ -282,17 +282,17 @@ public partial class GameBoard : MonoBehaviour
 			}
 			else if (level.cells[i].PieceType == PieceType.Golem)
 			{
-				web = SpawnPieceAt(boardCells[i], PieceType.GroundCrack, PieceColor.Red, Direction.Up, false, false);
-				var volcano = SpawnPieceAt(web.transform.localPosition + Vector3.back * 4.9f, PieceType.Golem, PieceColor.Red, Direction.Up, false, false).GetComponent<Golem>();
+				piece = SpawnPieceAt(boardCells[i], PieceType.GroundCrack, PieceColor.Red, Direction.Up, false, false);
+				var volcano = SpawnPieceAt(piece.transform.localPosition + Vector3.back * 4.9f, PieceType.Golem, PieceColor.Red, Direction.Up, false, false).GetComponent<Golem>();
 				volcano.currentCell = boardCells[i];
 			} else if (level.cells[i].PieceType == PieceType.GroundCrack) {
-				web = SpawnPieceAt(boardCells[i], PieceType.GroundCrack, PieceColor.Red, Direction.Up, false, false);
+				piece = SpawnPieceAt(boardCells[i], PieceType.GroundCrack, PieceColor.Red, Direction.Up, false, false);
 			} else {
-				web = SpawnPieceAt(boardCells[i], level.cells[i].PieceType, level.cells[i].PieceColor, level.cells[i].direction, true, false);
+				piece = SpawnPieceAt(boardCells[i], level.cells[i].PieceType, level.cells[i].PieceColor, level.cells[i].direction, true, false);
 			}
-			web.name = "Piece " + i;
-			web.UpdateFromCellInfo(level.cells[i]);
-			web.HideDuringBoardBuildup();
+			piece.name = "Piece " + i;
+			piece.UpdateFromCellInfo(level.cells[i]);
+			piece.HideDuringBoardBuildup();
 		}
 		conveyerInfo.CollectInfo(boardCells);
 
@@ -548,9 +548,9 @@ public partial class GameBoard : MonoBehaviour
 		if (chain.Count > 0 && chain[chain.Count - 1].piece.Type == PieceType.Flower) {
 			return;
 		}
-		var actualN = cell.GetActiveNeighboors();
+		var activeNeighbours = cell.GetActiveNeighboors();
 		chain.Add(cell);
-		foreach (Hex n in actualN) {
+		foreach (Hex n in activeNeighbours) {
 			if (!chain.Contains(n) && n != null && !n.Masked && AreCellsDragCompatible(cell, n)) {
 				ConstructChain(n, chain);
 				return;
@@ -795,20 +795,19 @@ public partial class GameBoard : MonoBehaviour
 
 	/// <summary>
 	/// A cell with two or more drag-compatible neighbours counts as a possible chain, since it can
-	/// be the middle of a run of three. The counter actually counts compatible neighbours, despite
-	/// its name.
+	/// be the middle of a run of three.
 	/// </summary>
 	bool AnyChainsPossible() {
 		foreach (Hex cell in boardCells) {
 			if (cell.piece != null) {
-				int incompatCount = 0;
+				int compatibleCount = 0;
 				for (int dirIndex = 0; dirIndex < 6; dirIndex++) {
 					Hex neighbour = cell.GetNeighboor((Direction)dirIndex);
 					if (AreCellsDragCompatible(neighbour, cell)) {
-						incompatCount++;
+						compatibleCount++;
 					}
 				}
-				if (incompatCount >= 2) {
+				if (compatibleCount >= 2) {
 					return true;
 				}
 			}
@@ -821,7 +820,7 @@ public partial class GameBoard : MonoBehaviour
 		return GetClosest(worldPos, CELL_SIZE * radius, colorFilter);
 	}
 	
-	public Hex GetClosest(Vector2 wp, float radius, PieceColor pieceColor) {
+	public Hex GetClosest(Vector2 worldPos, float radius, PieceColor pieceColor) {
 		Hex selected = null;
 		float minDist = 9999f;
 		foreach (Hex cell in boardCells) {
@@ -830,7 +829,7 @@ public partial class GameBoard : MonoBehaviour
 				continue;
 			}
 
-			float dist = ((Vector2)cell.transform.position - wp).magnitude;
+			float dist = ((Vector2)cell.transform.position - worldPos).magnitude;
 			if (dist < radius && dist < minDist) {
 				minDist = dist;				
 				selected = cell;
@@ -878,18 +877,18 @@ public partial class GameBoard : MonoBehaviour
 			// removed. With a cross at index 3: 6 - 3 = 3 < 4, so cells are removed until the
 			// cross cell is last.
 			while (crossIndex < draggedCellChain.Count - 1 && draggedCellChain.Count - crossIndex < 4) {
-				Hex rm = draggedCellChain[draggedCellChain.Count - 1];
-				rm.piece.Selected = false;
-				rm.Selected = false;
-				rm.ShowBusyBeeForming = false;
+				Hex removedCell = draggedCellChain[draggedCellChain.Count - 1];
+				removedCell.piece.Selected = false;
+				removedCell.Selected = false;
+				removedCell.ShowBusyBeeForming = false;
 				draggedCellChain.RemoveAt(draggedCellChain.Count - 1);
-				rm.piece.RemovedFromChain();
+				removedCell.piece.RemovedFromChain();
 			}
 		} else {
 			if (lastCell != null) {
-				List<Hex> lastN = new List<Hex>(lastCell.GetNeighboors());
+				List<Hex> lastCellNeighbours = new List<Hex>(lastCell.GetNeighboors());
 				
-				if (!lastN.Contains(n))
+				if (!lastCellNeighbours.Contains(n))
 					return;
 			}
 			draggedCellChain.Add(n);
@@ -999,8 +998,7 @@ public partial class GameBoard : MonoBehaviour
 
 	Direction GetDirectionTowardsMiddle(Hex cell) {
 		if (UnityEngine.Random.value > 0.4f) {
-			Vector2 vec = -cell.transform.localPosition;
-			return DirectionExtension.ApproximateFromDirVector(vec);
+			return DirectionExtension.ApproximateFromDirVector(-cell.transform.localPosition);
 		} else {
 			return Direction.Up;
 		}
@@ -1058,9 +1056,9 @@ public partial class GameBoard : MonoBehaviour
         // The bomber hits its cell and every active neighbour as a cascade.
         var cells = new List<Hex>(hex.GetActiveNeighboors());
         cells.Add(hex);
-        foreach (var item in cells)
+        foreach (var cell in cells)
         {
-            item.CalculateHitState(new HitInfo { cause = HitCause.Cascade });
+            cell.CalculateHitState(new HitInfo { cause = HitCause.Cascade });
         }
 
 		yield return ResolveAfterInteraction(new List<Hex>(), false, true);
@@ -1081,12 +1079,12 @@ public partial class GameBoard : MonoBehaviour
 		for (int i = 0; i < numBees; i++) {
 			var cell = FindRandomCellWithUntrappedLarva();
 			if (cell != null) {
-				PieceColor c = cell.piece.PieceColor;
+				PieceColor color = cell.piece.PieceColor;
 				yield return callback(cell);
 				DespawnPiece(cell.piece);
 				cell.piece = null;
 				
-				SpawnPieceAt(cell, PieceType.PowerBee, c);
+				SpawnPieceAt(cell, PieceType.PowerBee, color);
 			}
 		}
 	}
@@ -1218,7 +1216,6 @@ public partial class GameBoard : MonoBehaviour
 		}
 		
 		List<IEnumerator> deferredAnimations = new List<IEnumerator>();
-		List<PowerBee> newPowerBeePieces = new List<PowerBee>();
 		for (int i = 0; i < createNumPowerBees; i++) {
 			Direction dir = Direction.Up;
 			if (draggedChain != null) {
@@ -1283,7 +1280,6 @@ public partial class GameBoard : MonoBehaviour
 
 			if (beePiece != null) {
 				beeDictionary[(PowerBee) beePiece] = cell.piece;
-				newPowerBeePieces.Add((PowerBee) beePiece);
 			}
 		}
 		
@@ -1491,8 +1487,8 @@ public partial class GameBoard : MonoBehaviour
 			if (cell != null && !cell.Disabled && cell.IsConveyerBelt) {
 				for (int dirIndex = 0; dirIndex < 6; dirIndex++) {
 					var dir = (Direction)dirIndex;
-					var def = cell.GetNeighboor(dir);
-					if (def != null && def.IsConveyerBelt && def.direction == dir.Opposite()) {
+					var neighbour = cell.GetNeighboor(dir);
+					if (neighbour != null && neighbour.IsConveyerBelt && neighbour.direction == dir.Opposite()) {
 						// Neighbhoring belt that is moving towards us.
 						return false;
 					}
@@ -1503,8 +1499,8 @@ public partial class GameBoard : MonoBehaviour
 		}
 
 		bool InAnyBelt(Hex cell) {
-			foreach (var list in OpenBelts) {
-				if (list.Contains(cell)) {
+			foreach (var belt in OpenBelts) {
+				if (belt.Contains(cell)) {
 					return true;
 				}
 			}
@@ -1512,14 +1508,14 @@ public partial class GameBoard : MonoBehaviour
 		}
 
 		List<Hex> ConstructBelt(Hex cell) {
-			List<Hex> list = new List<Hex>();
+			List<Hex> belt = new List<Hex>();
 			// The walk stops at a disabled or non-belt cell, or when it comes back to a cell it
 			// has already visited.
-			while (cell != null && !cell.Disabled && cell.IsConveyerBelt && !list.Contains(cell)) {
-				list.Add(cell);
+			while (cell != null && !cell.Disabled && cell.IsConveyerBelt && !belt.Contains(cell)) {
+				belt.Add(cell);
 				cell = cell.GetActiveNeighboor(cell.direction);
 			}
-			return list;
+			return belt;
 		}
 
 		public void CollectInfo(List<Hex> boardCells) {
@@ -1528,8 +1524,7 @@ public partial class GameBoard : MonoBehaviour
 			
 			foreach (var cell in boardCells) {
 				if (IsStartCell(cell) && !InAnyBelt(cell)) {
-					var beltList = ConstructBelt(cell);
-					OpenBelts.Add(beltList);
+					OpenBelts.Add(ConstructBelt(cell));
 				}
 			}
 
@@ -1624,12 +1619,12 @@ public partial class GameBoard : MonoBehaviour
 		
 		foreach (var movement in movements) {
 			var piece = movedPieces[movement.Key];
-			var targetCell = movement.Key;
+			var sourceCell = movement.Key;
 			var neighbour = movement.Value;
 
 			// The position one cell beyond the source along its belt direction. Pieces pushed off
 			// the board end of a belt animate there and are then despawned.
-			Vector3 dest = targetCell.transform.localPosition + Quaternion.Euler(0f, 0f, -targetCell.direction.AngleDegrees()) * Vector3.up * CELL_SIZE;
+			Vector3 dest = sourceCell.transform.localPosition + Quaternion.Euler(0f, 0f, -sourceCell.direction.AngleDegrees()) * Vector3.up * CELL_SIZE;
 			
 			
 			// Note, only the cell that the piece ends up at or at the endpoint of the conveyer belt can reference a piece, the others cannot.
@@ -1642,56 +1637,55 @@ public partial class GameBoard : MonoBehaviour
 					moveDest = dest;
 				}
 				deferedList.Add(
-					AnimatePieceOnConveyerBelt(piece, targetCell.transform.localPosition, moveDest, neighbour == null));
+					AnimatePieceOnConveyerBelt(piece, sourceCell.transform.localPosition, moveDest, neighbour == null));
 			}
 
 			foreach (var spider in allMovingSpiders)
 			{
-				if (webMovements[spider] == targetCell)
+				if (webMovements[spider] == sourceCell)
 				{
-					deferedList.Add(AnimatePieceOnConveyerBelt(spider, targetCell.transform.localPosition + Vector3.back * 1.5f, dest + Vector3.back * 1.5f, neighbour == null));
+					deferedList.Add(AnimatePieceOnConveyerBelt(spider, sourceCell.transform.localPosition + Vector3.back * 1.5f, dest + Vector3.back * 1.5f, neighbour == null));
 					spider.currentCell = neighbour;
 				}
 			}
 
 			foreach (var slug in allMovingSlugs)
 			{
-				if (slugMovements[slug] == targetCell)
+				if (slugMovements[slug] == sourceCell)
 				{
-					deferedList.Add(AnimatePieceOnConveyerBelt(slug, targetCell.transform.localPosition + Vector3.back * 5.0f, dest + Vector3.back * 5.0f, neighbour == null));
+					deferedList.Add(AnimatePieceOnConveyerBelt(slug, sourceCell.transform.localPosition + Vector3.back * 5.0f, dest + Vector3.back * 5.0f, neighbour == null));
 					slug.currentCell = neighbour;
 				}
 			}
 
 			foreach (var volcano in allMovingVolcanos)
 			{
-				if (volcanoMovements[volcano] == targetCell)
+				if (volcanoMovements[volcano] == sourceCell)
 				{
-					deferedList.Add(AnimatePieceOnConveyerBelt(volcano, targetCell.transform.localPosition + Vector3.back * 5.0f , dest + Vector3.back * 5.0f, neighbour == null));
+					deferedList.Add(AnimatePieceOnConveyerBelt(volcano, sourceCell.transform.localPosition + Vector3.back * 5.0f , dest + Vector3.back * 5.0f, neighbour == null));
 					volcano.currentCell = neighbour;
 				}
 			}
 
 			// Handle honey and traps.
 			if (neighbour != null) {
-				var neighbourSlime = slimeMovements[targetCell];
+				var neighbourSlime = slimeMovements[sourceCell];
 
 				neighbour.Slimed = neighbourSlime;
 				if (neighbourSlime > 0) {
 					neighbour.ShowSlime();
 				}
 				deferedList.Add(
-					FiberAnimation.MoveLocalTransform(neighbour.slimeSprite.transform, neighbour.transform.InverseTransformPoint(targetCell.slimeSprite.transform.position), new Vector3(0f, 0f, targetCell.slimeSprite.transform.position.z), Director.CurvesDatabase.conveyerBeltMove)
+					FiberAnimation.MoveLocalTransform(neighbour.slimeSprite.transform, neighbour.transform.InverseTransformPoint(sourceCell.slimeSprite.transform.position), new Vector3(0f, 0f, sourceCell.slimeSprite.transform.position.z), Director.CurvesDatabase.conveyerBeltMove)
 				);
 			}
 			
 			
 			
 			if (neighbour != null) {
-				var neighbourTrapped = trapMovements[targetCell];
-				neighbour.Trapped = neighbourTrapped;
+				neighbour.Trapped = trapMovements[sourceCell];
 				deferedList.Add(
-					FiberAnimation.MoveLocalTransform(neighbour.trappedSprite.transform, neighbour.transform.InverseTransformPoint(targetCell.trappedSprite.transform.position), new Vector3(0f, 0f, targetCell.trappedSprite.transform.position.z), Director.CurvesDatabase.conveyerBeltMove)
+					FiberAnimation.MoveLocalTransform(neighbour.trappedSprite.transform, neighbour.transform.InverseTransformPoint(sourceCell.trappedSprite.transform.position), new Vector3(0f, 0f, sourceCell.trappedSprite.transform.position.z), Director.CurvesDatabase.conveyerBeltMove)
 				);
 			}
 		}
@@ -1756,8 +1750,7 @@ public partial class GameBoard : MonoBehaviour
 		{
 			if (cell.piece != null && cell.piece.Type == PieceType.GroundCrack)
 			{
-				var pool = (LavaPool) cell.piece;
-				safeLavaPools.Add(pool);
+				safeLavaPools.Add((LavaPool) cell.piece);
 			}
 		}
 
@@ -1776,8 +1769,8 @@ public partial class GameBoard : MonoBehaviour
 
 		foreach (var pool in cracksToHeal)
 		{
-			var pos = FindCellWithPiece(pool);
-			pos.piece = null;
+			var poolCell = FindCellWithPiece(pool);
+			poolCell.piece = null;
 			DespawnPiece(pool);
 		}
 
@@ -1813,18 +1806,16 @@ public partial class GameBoard : MonoBehaviour
 	}
 
 	public void ResetBombTimers() {
-		var list = GetCellsWithPieceType(PieceType.TimeBomb);
-		foreach (var cell in list) {
+		foreach (var cell in GetCellsWithPieceType(PieceType.TimeBomb)) {
 			var bomb = cell.piece as TimeBomb;
 			bomb.TurnsLeft = level.bombTime;
 		}
 	}
 
 	bool AnyTimeBombsTimedOut() {
-		var list = GetCellsWithPieceType(PieceType.TimeBomb);
-		foreach (var cell in list) {
-			var b = cell.piece as TimeBomb;
-			if (b.TurnsLeft <= 0) {
+		foreach (var cell in GetCellsWithPieceType(PieceType.TimeBomb)) {
+			var bomb = cell.piece as TimeBomb;
+			if (bomb.TurnsLeft <= 0) {
 				return true;
 			}
 		}
@@ -1832,10 +1823,9 @@ public partial class GameBoard : MonoBehaviour
 	}
 	
 	void TickBombs() {
-		var list = GetCellsWithPieceType(PieceType.TimeBomb);
-		foreach (var cell in list) {
-			var w = cell.piece as TimeBomb;
-			w.TurnsLeft--;
+		foreach (var cell in GetCellsWithPieceType(PieceType.TimeBomb)) {
+			var bomb = cell.piece as TimeBomb;
+			bomb.TurnsLeft--;
 		}
 	}
 
@@ -1947,11 +1937,11 @@ public partial class GameBoard : MonoBehaviour
 			CalculateAllHitsFromChain(chain, false);
 			var powerBees = GetPowerbeesInChain(chain);
 			foreach (Piece powerBee in powerBees) {
-				Hex at = chain[chain.Count - 1];
+				Hex chainEnd = chain[chain.Count - 1];
 				var beeHex = FindCellWithPiece(powerBee);
 				if (beeHex.Trapped) continue;
-				if (Vector3.Distance(powerBee.transform.localPosition, at.transform.localPosition) > 0.1f) {
-					yield return FiberAnimation.MoveLocalTransform(powerBee.transform, powerBee.transform.localPosition, at.transform.localPosition + Vector3.back * 10f, null, 0.1f);
+				if (Vector3.Distance(powerBee.transform.localPosition, chainEnd.transform.localPosition) > 0.1f) {
+					yield return FiberAnimation.MoveLocalTransform(powerBee.transform, powerBee.transform.localPosition, chainEnd.transform.localPosition + Vector3.back * 10f, null, 0.1f);
 				}
 			}
 		} else {
@@ -2039,7 +2029,7 @@ public partial class GameBoard : MonoBehaviour
 			foreach (var volcano in safeVolcanoList) {
 				// Golems are only removed by cascade hits, such as power bees or the bomber, not
 				// by plain drag hits.
-				if (volcano.currentCell == cell && volcano.currentCell == cell && cell.hitState.cause == HitCause.Cascade) {
+				if (volcano.currentCell == cell && cell.hitState.cause == HitCause.Cascade) {
 					volcano.AnimateHitState();
 					Director.GameEvents.Emit(GameEventType.ClearedPiece, volcano);
 					Director.GameEvents.Emit(GameEventType.RemovedGolem, volcano);
@@ -2190,12 +2180,12 @@ public partial class GameBoard : MonoBehaviour
 
 			for (int i = 0; i < level.spawnWebAmount; i++)
 			{
-				Hex hexToSpawnWebAt = slug.FindCellToSpread(boardCells, occupiedList);
-				if (hexToSpawnWebAt != null)
+				Hex hexToSpreadGooAt = slug.FindCellToSpread(boardCells, occupiedList);
+				if (hexToSpreadGooAt != null)
 				{
-					occupiedList.Add(hexToSpawnWebAt);
+					occupiedList.Add(hexToSpreadGooAt);
 					
-					deferedList.Add(SpreadGoo(slug, hexToSpawnWebAt, delay));
+					deferedList.Add(SpreadGoo(slug, hexToSpreadGooAt, delay));
 					delay += 0.15f;
 				}
 			}
@@ -2203,15 +2193,15 @@ public partial class GameBoard : MonoBehaviour
 		yield return FiberHelper.RunParallel(deferedList.ToArray());
 	}
 	
-	IEnumerator SpreadGoo(Slug slug, Hex hexToSpawnWebAt, float delay) {
+	IEnumerator SpreadGoo(Slug slug, Hex hexToSpreadGooAt, float delay) {
 		yield return FiberHelper.Wait(delay);
-		yield return slug.AnimateJumpTo(hexToSpawnWebAt);
+		yield return slug.AnimateJumpTo(hexToSpreadGooAt);
 
-		if(!hexToSpawnWebAt.Trapped)
+		if(!hexToSpreadGooAt.Trapped)
 		{
-			hexToSpawnWebAt.Trapped = true;
+			hexToSpreadGooAt.Trapped = true;
 
-			yield return FiberAnimation.ScaleTransform(hexToSpawnWebAt.trappedSprite.transform, Vector3.one*0.5f, Vector3.one);
+			yield return FiberAnimation.ScaleTransform(hexToSpreadGooAt.trappedSprite.transform, Vector3.one*0.5f, Vector3.one);
 		}
 	}
 
@@ -2346,8 +2336,7 @@ public partial class GameBoard : MonoBehaviour
 				targetCells.AddRange(closeNeighbours);
 				foreach (var neighbour in closeNeighbours)
 				{
-					var n = neighbour.GetActiveNeighboors();
-					targetCells.AddRange(n);
+					targetCells.AddRange(neighbour.GetActiveNeighboors());
 				}
 
 				var target = volcano.FindCellToMoveTo(targetCells, allGolems);
@@ -2436,24 +2425,24 @@ public partial class GameBoard : MonoBehaviour
 		float waitTime = 0f;
 		foreach (var kvp in powerBees) {
 			var bee = kvp.Key;
-			var neighbour = FindCellWithPiece(kvp.Value);
-			if (neighbour != null) {
+			var larvaCell = FindCellWithPiece(kvp.Value);
+			if (larvaCell != null) {
 				// Tutorial-placed bees keep their fixed direction.
 				if (currentTutorialStep == null || currentTutorialStep.spawnBeeAtIndex < 0)	// Don't recalculate state if we are in a tutorial (no possibilities of forming new bees)
 				{
-					bee.direction = GetDirectionTowardsMiddle(neighbour).EnsureUpright();
+					bee.direction = GetDirectionTowardsMiddle(larvaCell).EnsureUpright();
 					bee.ResetHitState();
 				}
 
 				deferedList.Add(FiberHelper.RunSerial(
 					FiberHelper.Wait(waitTime),
-					bee.AnimateFlyin(neighbour.transform.position + Vector3.back * 2f),
-					RemoveAndDespawn(neighbour.piece, 0f, 0, 0.5f)
+					bee.AnimateFlyin(larvaCell.transform.position + Vector3.back * 2f),
+					RemoveAndDespawn(larvaCell.piece, 0f, 0, 0.5f)
 				));
 				waitTime += 0.1f;
 				// The bee takes the cell at once, while the larva's removal runs in the deferred
 				// animation.
-				neighbour.piece = bee;
+				larvaCell.piece = bee;
 			}
 			else {
 				// A bee whose target larva is gone by now is discarded.
@@ -2643,14 +2632,14 @@ public partial class GameBoard : MonoBehaviour
 					if (numBombsOnBoard < level.maxBombsOnBoard) {
 						Piece p = newLogsSpawned.GetRandom();
 						newLogsSpawned.Remove(p);
-						var c = FindCellWithPiece(p);
-						c.piece = null;
-						var nc = SpawnPieceAt(c, bombType, PieceColor.Unknown);
-						nc.transform.localPosition = p.transform.localPosition;
-						nc.travelRoute.Clear();
+						var cell = FindCellWithPiece(p);
+						cell.piece = null;
+						var bomb = SpawnPieceAt(cell, bombType, PieceColor.Unknown);
+						bomb.transform.localPosition = p.transform.localPosition;
+						bomb.travelRoute.Clear();
 						for (int i = 0; i < p.travelRoute.Count; i++)
 						{
-							nc.AddTravel(p.travelRoute[i].time, p.travelRoute[i].pos, i == 0);
+							bomb.AddTravel(p.travelRoute[i].time, p.travelRoute[i].pos, i == 0);
 						}
 						DespawnPiece(p);
 					}
@@ -2785,14 +2774,14 @@ public partial class GameBoard : MonoBehaviour
 				foreach (Hex cell  in cells) {
 					var rowBelow = cell.GetRowOfNeighboors(Direction.Down);
 					int pieceCount = 0;
-					foreach (var p in rowBelow) {
-						if (p == null)
+					foreach (var below in rowBelow) {
+						if (below == null)
 							continue;
-						if (p.piece == null)
+						if (below.piece == null)
 							continue;
-						if (p.piece.Type == PieceType.Empty)
+						if (below.piece.Type == PieceType.Empty)
 							continue;
-						if (p.Disabled)
+						if (below.Disabled)
 							continue;
 						
 						pieceCount++;
