@@ -90,7 +90,7 @@ public class ChallengeChestView : UIView
 		{
 			// Spacing shrinks as rewards grow but is never below 5. For example, 4 rewards give
 			// 40/4 = 10, and 1 reward gives 5.
-			float padding = Mathf.Max(5.0f, this.numberOfRewards <= 1 ? 0.0f : 40.0f * ((float)(1.0f / this.numberOfRewards)));
+			float padding = Mathf.Max(5.0f, this.numberOfRewards <= 1 ? 0.0f : 40.0f * (1.0f / this.numberOfRewards));
 			this.flowLayout.padding = new Vector2(padding, 0.0f); //5 de minim
 			// The width is reward width plus 10 for each reward plus padding between them. For
 			// example, 3 rewards of 60 with padding 13.3 give 180 + 30 + 26.7 = 236.7.
@@ -186,26 +186,25 @@ public class ChallengeChestView : UIView
 		
 		if(this.numberOfRewards > 0)
 		{
-			foreach(var et in this.rewards)
+			foreach(var reward in this.rewards)
 			{
-				if(et.Value > 0)
+				if(reward.Value > 0)
 				{
-					if(Director.BoostManager.GetBoosterFromRewardString(et.Key) != Booster.None)
+					if(Director.BoostManager.GetBoosterFromRewardString(reward.Key) != Booster.None)
 					{
-						Director.BoostManager.AddBooster(Director.BoostManager.GetBoosterFromRewardString(et.Key), et.Value);
+						Director.BoostManager.AddBooster(Director.BoostManager.GetBoosterFromRewardString(reward.Key), reward.Value);
 					}
-					else if(Enum.IsDefined(typeof(TournamentRank), et.Key.Replace("Ticket", string.Empty)))
+					else if(Enum.IsDefined(typeof(TournamentRank), reward.Key.Replace("Ticket", string.Empty)))
 					{
-						TournamentRank rewardedRank = TournamentRank.None;
-						rewardedRank = (TournamentRank)Enum.Parse(typeof(TournamentRank), et.Key.Replace("Ticket", string.Empty));
-						Director.TournamentManager.AddTicketsToUser(rewardedRank, et.Value);
+						TournamentRank rewardedRank = (TournamentRank)Enum.Parse(typeof(TournamentRank), reward.Key.Replace("Ticket", string.Empty));
+						Director.TournamentManager.AddTicketsToUser(rewardedRank, reward.Value);
 					}
 					else
 					{
-						Director.JukeboxManager.AddBonusStars(et.Value);
+						Director.JukeboxManager.AddBonusStars(reward.Value);
 					}
 				
-					Director.CelebrationManager.AddRewardForCelebration(et.Key, et.Value);
+					Director.CelebrationManager.AddRewardForCelebration(reward.Key, reward.Value);
 				}
 			}
 			

@@ -227,25 +227,24 @@ public class ChallengeMapView : UIView
 			return;
 		}
 		checkCounter = 2;
-		ChallengeLevelDot component = e.sender.GetComponent<ChallengeLevelDot>();
+		ChallengeLevelDot dot = e.sender.GetComponent<ChallengeLevelDot>();
 		checkCounter = 3;
 		// Gates may be clicked while locked; completed dots and gates ignore clicks.
-		if ((component.IsUnlocked || component.IsGate) && !component.IsCompleted)
+		if ((dot.IsUnlocked || dot.IsGate) && !dot.IsCompleted)
 		{
 			checkCounter = 4;
 			Director.Sounds.buttonTap.Play();
 			checkCounter = 5;
-			if (component.IsGate)
+			if (dot.IsGate)
 			{
 				checkCounter = 6;
-				// The cast goes through object, so it succeeds only if this component is itself a
-				// ChallengeGateDot.
-				chestFiber.Start(ChestClicked((ChallengeGateDot)(object)component));
+				// The cast succeeds only if this dot is itself a ChallengeGateDot.
+				chestFiber.Start(ChestClicked((ChallengeGateDot)dot));
 			}
 			else
 			{
 				checkCounter = 7;
-				int dotId = component.DotId;
+				int dotId = dot.DotId;
 				checkCounter = 8;
 				Level level = Director.Levels.GetLevel(Director.Levels.GetChallengeLevelId(dotId, Director.ConfigurationManager.Config.Challenge.PeriodId));
 				checkCounter = 9;
@@ -314,10 +313,10 @@ public class ChallengeMapView : UIView
 		{
 			return;
 		}
-		int num = 0;
-		foreach (CloudUser item in facebookFriendsPlayingInTheChallenge)
+		int placedFriendCount = 0;
+		foreach (CloudUser friend in facebookFriendsPlayingInTheChallenge)
 		{
-			PublicUserSettings settingsForCloudUser = Director.CloudClient.GetSettingsForCloudUser(item);
+			PublicUserSettings settingsForCloudUser = Director.CloudClient.GetSettingsForCloudUser(friend);
 			if (settingsForCloudUser == null)
 			{
 				continue;
@@ -326,15 +325,15 @@ public class ChallengeMapView : UIView
 			// Friends whose highest completed level has no map position get no avatar.
 			if (TryGetMapPositionFromLevelId(settingsForCloudUser.HighestCompletedChallengeLevel, out position))
 			{
-				num++;
+				placedFriendCount++;
 				MapAvatar mapAvatar = UnityEngine.Object.Instantiate(friendAvatarTemplate) as MapAvatar;
 				mapAvatar.gameObject.SetLayerRecursively(base.gameObject.layer);
 				mapAvatar.gameObject.SetActive(true);
 				mapAvatar.transform.parent = friendAvatarRoot.transform;
 				// Each placed friend moves another 0.1 along Vector3.back, so the third one sits
 				// at z = -0.3 and overlapping avatars keep a stable draw order.
-				mapAvatar.transform.position = new Vector3(position.x, position.y, 0f) + Vector3.back * (float)num * 0.1f;
-				mapAvatar.portrait.Load(item.FacebookId);
+				mapAvatar.transform.position = new Vector3(position.x, position.y, 0f) + Vector3.back * placedFriendCount * 0.1f;
+				mapAvatar.portrait.Load(friend.FacebookId);
 				mapAvatar.vipCrown.gameObject.SetActive(false);
 				friendAvatars.Add(mapAvatar);
 			}
@@ -349,24 +348,24 @@ public class ChallengeMapView : UIView
 		avatar.transform.parent = levelDotsPivot.transform;
 		avatar.vipCrown.gameObject.SetActive(false);
 		flashAtCurrentLevel.transform.parent = levelDotsPivot.transform;
-		Vector3 zero = Vector3.zero;
+		Vector3 avatarPosition = Vector3.zero;
 		int highestLevelUnlocked = Director.ChallengeManager.State.HighestLevelUnlocked;
-		List<Instantiator> list = new List<Instantiator>();
+		List<Instantiator> levelDots = new List<Instantiator>();
 		foreach (Instantiator levelDot in levelDotsPool)
 		{
 			if (!levelDot.GetInstance<ChallengeLevelDot>().IsGate)
 			{
-				list.Add(levelDot);
+				levelDots.Add(levelDot);
 			}
 		}
 		// -1 means nothing is unlocked, so the avatar keeps its last position.
 		if (highestLevelUnlocked > -1)
 		{
 			// Indexes only non-gate dots, so a value equal to or above that count throws.
-			zero = list[highestLevelUnlocked].gameObject.transform.localPosition;
-			zero.z = 0f;
-			avatar.transform.localPosition = zero;
-			flashAtCurrentLevel.transform.localPosition = zero - new Vector3(0f, 0f, 1f);
+			avatarPosition = levelDots[highestLevelUnlocked].gameObject.transform.localPosition;
+			avatarPosition.z = 0f;
+			avatar.transform.localPosition = avatarPosition;
+			flashAtCurrentLevel.transform.localPosition = avatarPosition - new Vector3(0f, 0f, 1f);
 		}
 	}
 
@@ -376,8 +375,7 @@ public class ChallengeMapView : UIView
 		if (TryGetMapPositionFromLevelId(Director.ChallengeManager.State.HighestLevelUnlocked, out position))
 		{
 			position.z = 0f;
-			Vector3 vector = friendAvatarRoot.transform.localPosition + position;
-			scrollPanel.SetScroll(-vector, true);
+			scrollPanel.SetScroll(-(friendAvatarRoot.transform.localPosition + position), true);
 		}
 	}
 
@@ -394,19 +392,19 @@ public class ChallengeMapView : UIView
 		{
 			return false;
 		}
-		List<Instantiator> list = new List<Instantiator>();
-		foreach (Instantiator item in levelDotsPool)
+		List<Instantiator> levelDots = new List<Instantiator>();
+		foreach (Instantiator levelDot in levelDotsPool)
 		{
-			if (!item.GetInstance<ChallengeLevelDot>().IsGate)
+			if (!levelDot.GetInstance<ChallengeLevelDot>().IsGate)
 			{
-				list.Add(item);
+				levelDots.Add(levelDot);
 			}
 		}
-		if (levelId >= list.Count)
+		if (levelId >= levelDots.Count)
 		{
 			return false;
 		}
-		position = list[levelId].transform.position;
+		position = levelDots[levelId].transform.position;
 		return true;
 	}
 
@@ -439,16 +437,15 @@ public class ChallengeMapView : UIView
 		friendAvatarRoot.gameObject.SetLayerRecursively(base.gameObject.layer);
 		int mapWidth = 640;
 		int count = GetComponentInChildren<MapLayouter>().coOpImages.Count;
-		MapSegment[] componentsInChildren = GetComponentsInChildren<MapSegment>();
-		foreach (MapSegment mapSegment in componentsInChildren)
+		foreach (MapSegment mapSegment in GetComponentsInChildren<MapSegment>())
 		{
 			mapSegment.path = "MapSegments/ImagesAutoGenerated/";
 		}
 		// Content height is one map width per co-op image; for example 4 images give 640 * 4 =
 		// 2560, and the scroll limit becomes 2560 + ExtraMapHeight.
-		int num = mapWidth * count;
-		scrollPanel.SetTotalContentSize(mapWidth, num);
-		scrollPanel.autoContentSizeLimits.height = num + ExtraMapHeight;
+		int contentHeight = mapWidth * count;
+		scrollPanel.SetTotalContentSize(mapWidth, contentHeight);
+		scrollPanel.autoContentSizeLimits.height = contentHeight + ExtraMapHeight;
 		// Runs after the avatar roots are parented to the panel, so they are moved along with the
 		// other children.
 		scrollPanel.MoveChildrenToScrollRoot();
@@ -456,10 +453,10 @@ public class ChallengeMapView : UIView
 
 	protected override void ScreenSizeChanged()
 	{
-		float num = (float)Screen.height / (float)Screen.width;
+		float heightToWidthRatio = (float)Screen.height / (float)Screen.width;
 		// The side effects show only when the screen is as wide as or wider than it is tall.
-		leftSideEffect.gameObject.SetActive(num <= 1f);
-		rightSideEffect.gameObject.SetActive(num <= 1f);
+		leftSideEffect.gameObject.SetActive(heightToWidthRatio <= 1f);
+		rightSideEffect.gameObject.SetActive(heightToWidthRatio <= 1f);
 	}
 
 	/// <summary>

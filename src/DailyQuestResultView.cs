@@ -21,10 +21,9 @@ public class DailyQuestResultView : UIView
 		// Music is silenced while the result plays, and DismissClicked restores the menu music.
 		Director.SetMusic(null);
 		completed.gameObject.SetActive(false);
-		GameObject[] array = hideUntilAnimated;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject hiddenObject in hideUntilAnimated)
 		{
-			gameObject.SetActive(false);
+			hiddenObject.SetActive(false);
 		}
 		// Reports the quest completion as soon as the view appears, before any animation runs or
 		// the player dismisses it.
@@ -65,14 +64,13 @@ public class DailyQuestResultView : UIView
 		Director.Sounds.resultScreenAfterStars.Play();
 		yield return FiberHelper.RunParallel(AnimateCompletedLabel());
 		// These objects appear only after the label animation ends.
-		GameObject[] array = hideUntilAnimated;
-		foreach (GameObject gameObject in array)
+		foreach (GameObject hiddenObject in hideUntilAnimated)
 		{
-			gameObject.SetActive(true);
+			hiddenObject.SetActive(true);
 		}
-		SingingBabees instance = singingBabees.GetInstance<SingingBabees>();
-		instance.SetMultiTrack(Director.Sounds.GetRandomVictoryMultiTrack());
-		instance.SetNumBabees(4);
-		instance.StartSinging();
+		SingingBabees babees = singingBabees.GetInstance<SingingBabees>();
+		babees.SetMultiTrack(Director.Sounds.GetRandomVictoryMultiTrack());
+		babees.SetNumBabees(4);
+		babees.StartSinging();
 	}
 }

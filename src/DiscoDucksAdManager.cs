@@ -88,16 +88,16 @@ public class DiscoDucksAdManager : IMapViewPopup
 
         // Unlike the cached field, this checks again on each showing to choose between the install
         // and play labels.
-        bool showAsPlay = (IsDiscoDucksInstalled ("dk.tactile.discoducks")) ? true : false;
+        bool showAsPlay = IsDiscoDucksInstalled ("dk.tactile.discoducks");
             
         UIViewManager.UIViewState vs = Director.Views.ShowView<DiscoDucksAdView>(showAsPlay);
         
         yield return vs.WaitForClose();
 
         // Result 1 is the accept choice; any other result closes the popup without action.
-        int ch = (int)vs.ClosingResult;
+        int choice = (int)vs.ClosingResult;
 
-        if(ch == 1)
+        if(choice == 1)
         {
             if (!IsDiscoDucksInstalled("dk.tactile.discoducks"))
             {
@@ -112,10 +112,7 @@ public class DiscoDucksAdManager : IMapViewPopup
 
     private void SendToStore()
     {
-        string marketURL = string.Empty;
-        string app = "dk.tactile.discoducks";
-
-        marketURL = "https://app.adjust.com/YOUR_TRACKER_TOKEN";
+        string marketURL = "https://app.adjust.com/YOUR_TRACKER_TOKEN";
 
         if(!string.IsNullOrEmpty(marketURL))
         {
@@ -125,8 +122,7 @@ public class DiscoDucksAdManager : IMapViewPopup
 
     private void LaunchGame()
     {
-        string app = string.Empty;
-        app = "dk.tactile.discoducks";
+        string app = "dk.tactile.discoducks";
 
         // Send to id appstore or google play with android api
         ActivityAndroid.launchOtherApp(app);
@@ -181,11 +177,7 @@ public class DiscoDucksAdManager : IMapViewPopup
     /// <param name="packageName">Package name.</param>
     private bool IsDiscoDucksInstalled(string packageName)
     {
-        bool isInstalled = false;
-
-        isInstalled = ActivityAndroid.isPackageInstalled (packageName);
-
-        return isInstalled;
+        return ActivityAndroid.isPackageInstalled (packageName);
     }
     #endregion
 	#endregion

@@ -167,16 +167,16 @@ public class Level : ScriptableObject
 	/// </summary>
 	public int GetNumberOfPieceType (PieceType type)
 	{
-		int num = 0;
+		int count = 0;
 		foreach (var c in cells)
 		{
 			if (c.cellType != CellType.Disabled &&
 			    PiecesDatabase.GetPieceType(c.pieceId) == type)
 			{
-				++num;
+				++count;
 			}
 		}
-		return num;
+		return count;
 	}
 
 	/// <summary>
@@ -184,13 +184,13 @@ public class Level : ScriptableObject
 	/// </summary>
 	public int GetNumberOfSlime()
 	{
-		int num = 0;
+		int count = 0;
 		foreach(var c in cells)
 		{
 			if (c.slimeAmount > 0)
-				++num;
+				++count;
 		}
-		return num;
+		return count;
 	}
 
 	public int[] StarThresholds { get { return starThresholds; }}

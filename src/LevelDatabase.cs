@@ -136,9 +136,7 @@ public class LevelDatabase : ScriptableObject
 			if (AssetBundleInfo != null)
 				return AssetBundleInfo.Filename;
 
-			string platform = "editor";
-			// Overwrites the "editor" value, so the fallback name always uses android.
-			platform = "android";
+			string platform = "android";
 			
 			return AssetBundleManager.LEVEL_DATABASE_BUNDLE_ID + "-" + platform + "-" + SystemInfoHelper.BundleVersion + ".assetbundle";
 		}

@@ -8,11 +8,11 @@ using System.Collections.Generic;
 [System.Serializable]
 public class TutorialStep
 {
+	public TutorialStepDismissType dismissType;
+
 	/// <summary>
 	/// Cells list positions use the same 0 to 80 indexing as Level.cells.
 	/// </summary>
-	public TutorialStepDismissType dismissType;
-
 	public List<int> activeCells = new List<int>();
 
 	/// <summary>
