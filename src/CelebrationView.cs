@@ -310,16 +310,16 @@ public class CelebrationView : UIView
 				
 				if(prefab != null)
 				{
-					GameObject background = (GameObject)Instantiate(prefab);
-					background.transform.parent = this.objPivot;
-					background.gameObject.SetLayerRecursively(base.gameObject.layer);
-					background.transform.localPosition = new Vector3(shiftValue - itemsBetween * i, -shiftValue + itemsBetween * i, zOffset);
-					this.rewardObjects.Add(background.GetComponent<CelebrationItem>().icon);
+					GameObject item = (GameObject)Instantiate(prefab);
+					item.transform.parent = this.objPivot;
+					item.gameObject.SetLayerRecursively(base.gameObject.layer);
+					item.transform.localPosition = new Vector3(shiftValue - itemsBetween * i, -shiftValue + itemsBetween * i, zOffset);
+					this.rewardObjects.Add(item.GetComponent<CelebrationItem>().icon);
 					
 					if(showCharacter && i == this.rewards.Count - 1)
-						background.GetComponent<CelebrationItem>().SetCharacterActive();
+						item.GetComponent<CelebrationItem>().SetCharacterActive();
 					
-					background.GetComponent<CelebrationItem>().SetItemAmount(reward.Value);
+					item.GetComponent<CelebrationItem>().SetItemAmount(reward.Value);
 					zOffset += 0.1f;
 					i++;
 				}
@@ -351,14 +351,14 @@ public class CelebrationView : UIView
 				{
 					for(int j = 0; j < reward.Value; j++)
 					{
-						GameObject background = (GameObject)Instantiate(prefab);
-						background.transform.parent = this.objPivot;
-						background.gameObject.SetLayerRecursively(base.gameObject.layer);
-						background.transform.localPosition = new Vector3(shiftValue - itemsBetween * i, -shiftValue + itemsBetween * i, zOffset);
-						this.rewardObjects.Add(background.GetComponent<CelebrationItem>().icon);
+						GameObject item = (GameObject)Instantiate(prefab);
+						item.transform.parent = this.objPivot;
+						item.gameObject.SetLayerRecursively(base.gameObject.layer);
+						item.transform.localPosition = new Vector3(shiftValue - itemsBetween * i, -shiftValue + itemsBetween * i, zOffset);
+						this.rewardObjects.Add(item.GetComponent<CelebrationItem>().icon);
 						
 						if(showCharacter && i == totalRewards - 1)
-							background.GetComponent<CelebrationItem>().SetCharacterActive();
+							item.GetComponent<CelebrationItem>().SetCharacterActive();
 						
 						zOffset += 0.1f;
 						i++;
@@ -535,10 +535,10 @@ public class CelebrationView : UIView
 
 		for(int i = 0; i < numCoins; i++)
 		{
-			CoinAnimation go = (CoinAnimation)Instantiate(this.coinAnimationPrefab);
-			go.transform.parent = null;
-			go.gameObject.SetLayerRecursively(base.gameObject.layer);
-			go.GetComponent<CoinAnimation>().StartAnimation(sourcePos, destPos, scaleSource, scaleDest);
+			CoinAnimation coin = (CoinAnimation)Instantiate(this.coinAnimationPrefab);
+			coin.transform.parent = null;
+			coin.gameObject.SetLayerRecursively(base.gameObject.layer);
+			coin.GetComponent<CoinAnimation>().StartAnimation(sourcePos, destPos, scaleSource, scaleDest);
 			yield return FiberHelper.Wait(0.1f);
 		}
 		

@@ -418,8 +418,8 @@ public class Director : MonoBehaviour
 	///   view, orientation will actually change without Unity noticing! A bit ugly, but fixes the issue on devices
 	///   without g-sensor.
 	/// </summary>
-	/// <param name="v"></param>
-	private void HandleOnWindowFocusChanged(bool v)
+	/// <param name="focused"></param>
+	private void HandleOnWindowFocusChanged(bool focused)
 	{	
 		// bypass Unity bug, always select opposite device rotation as user rotational setting
 		if(DeviceUtilsAndroid.getAccelerometerRotation() == 1)
@@ -476,11 +476,11 @@ public class Director : MonoBehaviour
 		// data stays matched to the new levels.
 		if(AssetBundleManager.HasPendingNewLevelDatabaseBundle)
 		{
-			LevelDatabaseBundle newLevelDatabase = AssetBundleManager.ConsumePendingLevelDatabaseBundle();
+			LevelDatabaseBundle newLevelDatabaseBundle = AssetBundleManager.ConsumePendingLevelDatabaseBundle();
 			
-			Instance.levelDatabase = newLevelDatabase.levelDatabase;
+			Instance.levelDatabase = newLevelDatabaseBundle.levelDatabase;
             Instance.levelDatabaseUtilities.Database = Instance.levelDatabase;
-			Instance.mapViewSetup = newLevelDatabase.mapViewSetup;
+			Instance.mapViewSetup = newLevelDatabaseBundle.mapViewSetup;
 			Instance.mapViewManager.UpdateData();
 		}
 	}

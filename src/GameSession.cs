@@ -23,9 +23,9 @@ public class GameSession
 	private int honeyCellsCleared;
 	private bool jarDroppedThisTurn;
 
-	public GameSession(GameEventManager gem)
+	public GameSession(GameEventManager gameEventManager)
 	{
-		gem.OnGameEvent += HandleGameEvent;
+		gameEventManager.OnGameEvent += HandleGameEvent;
 	}
 
 	public SessionState State { get; private set; } = SessionState.InActive;

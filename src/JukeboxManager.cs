@@ -75,20 +75,20 @@ public class JukeboxManager : IMapViewPopup
     public int ExtraStars {
         get {
             int count = 0;
-            JukeboxDatabase.PersistedJukeboxData jukeBoxInLive = null;
+            JukeboxDatabase.PersistedJukeboxData lockedSongWithBonusStars = null;
             
             foreach (KeyValuePair<string, JukeboxDatabase.PersistedJukeboxData> item in Director.UserSettingsManager.JukeboxDatabaseState.JukeboxItems )
             {
                 if (item.Value.bonusStars > 0 && !item.Value.unlocked)
                 {
-                    jukeBoxInLive = item.Value;
+                    lockedSongWithBonusStars = item.Value;
                     break;
                 }
             }
 
-            if (jukeBoxInLive != null)
+            if (lockedSongWithBonusStars != null)
             {
-                count = jukeBoxInLive.bonusStars;
+                count = lockedSongWithBonusStars.bonusStars;
             }
 
             return count;
