@@ -203,14 +203,14 @@ public static class Program
 			Console.WriteLine("board " + (session.IsTimerLevel ? "time " + (int)session.SecondsLeft : "moves " + session.MovesLeft)
 				+ ", points " + session.Points + ", goal " + level.goalType + " " + (level.goalType == GoalType.RemoveHoney ? level.GetNumberOfSlime() : level.goalAmount)
 				+ (session.HasReachedGoal ? " reached" : ""));
-			Console.WriteLine("     " + string.Concat(Enumerable.Range(0, 9).Select(x => ("x" + x).PadRight(7))) + "(cell = x*9+y, y0 at the bottom; # trapped, ~N honey)");
+			Console.WriteLine("     " + string.Concat(Enumerable.Range(0, Level.NUM_CELLS_X).Select(x => ("x" + x).PadRight(7))) + "(cell = x*9+y, y0 at the bottom; # trapped, ~N honey)");
 			List<Hex> cells = Cells(board);
 			for (int y = 8; y >= 0; y--)
 			{
 				var row = new StringBuilder(("y" + y).PadRight(5));
-				for (int x = 0; x < 9; x++)
+				for (int x = 0; x < Level.NUM_CELLS_X; x++)
 				{
-					row.Append(Token(cells[x * 9 + y]).PadRight(7));
+					row.Append(Token(cells[x * Level.NUM_CELLS_Y + y]).PadRight(7));
 				}
 				Console.WriteLine(row.ToString().TrimEnd());
 			}

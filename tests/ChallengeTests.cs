@@ -78,7 +78,7 @@ public class ChallengeTests
 		Assert.NotNull(TestGame.View<NoMoreLivesView>());
 		Assert.Null(TestGame.View<GameView>());
 
-		Director.UserSettingsManager.Lives = 5;
+		Director.UserSettingsManager.Lives = LivesManager.START_LIVES;
 		TestGame.Click(map, "DotClicked", "Level2");
 		TestGame.Run(1);
 		Assert.NotNull(TestGame.View<GameView>());

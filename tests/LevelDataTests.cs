@@ -15,11 +15,11 @@ public class LevelDataTests
 		slug.PieceType = PieceType.Slug;
 		Assert.Equal(PieceColor.Unknown, slug.PieceColor);
 
-		var larva = new Level.CellInfo();
-		larva.PieceColor = PieceColor.Blue;
-		larva.PieceType = PieceType.PowerBee;
-		Assert.Equal(PieceColor.Blue, larva.PieceColor);
-		Assert.Equal(PieceType.PowerBee, larva.PieceType);
+		var powerBee = new Level.CellInfo();
+		powerBee.PieceColor = PieceColor.Blue;
+		powerBee.PieceType = PieceType.PowerBee;
+		Assert.Equal(PieceColor.Blue, powerBee.PieceColor);
+		Assert.Equal(PieceType.PowerBee, powerBee.PieceType);
 	}
 
 	[Fact]

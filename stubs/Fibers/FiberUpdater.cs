@@ -12,8 +12,7 @@ internal class FiberUpdater : MonoBehaviour
 	{
 		if (!instance)
 		{
-			var go = new GameObject("_FiberUpdater");
-			instance = go.AddComponent<FiberUpdater>();
+			instance = new GameObject("_FiberUpdater").AddComponent<FiberUpdater>();
 		}
 		if (!instance.fibers.Contains(fiber))
 		{
